@@ -25,15 +25,41 @@ internal partial class Module1
     [r.FixedAddressValueType]
     internal static Runtime2.GcHandleSlot valueSlot;
     [r.FixedAddressValueType]
-    internal static unsafe delegate*<void>* __onexitbegin_app_domain;
+    internal static unsafe void* __onexitbegin_app_domain;
     [r.FixedAddressValueType]
-    internal static unsafe delegate*<void>* __onexitend_app_domain;
+    internal static unsafe void* __onexitend_app_domain;
+    [r.FixedAddressValueType]
+    internal static uint __native_dllmain_reason = uint.MaxValue;
+    [r.FixedAddressValueType]
+    internal static uint __native_vcclrit_reason = uint.MaxValue;
+    [r.FixedAddressValueType]
+    internal static __enative_startup_state __native_startup_state;
+    [r.FixedAddressValueType]
+    internal static int moduleRefCount;
+    [r.FixedAddressValueType]
+    internal static uint exitListSize;
+    [r.FixedAddressValueType]
+    internal static unsafe void* onexitBegin;
+    [r.FixedAddressValueType]
+    internal static unsafe void* onexitEnd;
+    [r.FixedAddressValueType]
+    internal static bool nativeCrtStarted;
+    [r.FixedAddressValueType]
+    internal static bool defaultDomainActive;
+    [r.FixedAddressValueType]
+    internal static bool appDomainActive;
+    [r.FixedAddressValueType]
+    internal static bool ioFlag;
+    internal static unsafe CConnectionTable* connectionTable;
+    // Kept alive for as long as the server's connection table calls them.
+    internal static readonly unsafe ost_compare_func socketKeyCompare = CompareSocketKeys;
+    internal static readonly unsafe ost_hash_func socketKeyHash = HashSocketKey;
 
     [r.MethodImpl(r.MethodImplOptions.Unmanaged | r.MethodImplOptions.PreserveSig)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void* _getFiberPtrId();
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern void _amsg_exit(int p0);
@@ -42,856 +68,860 @@ internal partial class Module1
     [u.SuppressUnmanagedCodeSecurity]
     public static extern void __security_init_cookie();
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern void Sleep(uint p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
-    public static extern void ThrowModuleLoadException(string p0, o.Exception p1);
+    public static void ThrowModuleLoadException(string p0, o.Exception p1)
+    {
+        throw new Runtime2.ModuleLoadException(p0, p1);
+    }
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern void ThrowModuleLoadException(string p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern void NotifyModuleLoadFailure();
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
-    public static extern void ThrowNestedModuleLoadException(o.Exception p0, o.Exception p1);
+    public static void ThrowNestedModuleLoadException(o.Exception p0, o.Exception p1)
+    {
+        // The release after a failed load failed as well: both failures travel as the inner exception.
+        throw new Runtime2.ModuleLoadException("The C++ module failed to load, and failed again while releasing after that failure.\n", new o.AggregateException(o.Array.FindAll(new[] { p0, p1 }, e => e != null)));
+    }
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
-    public static extern void RegisterModuleUninitializer(o.EventHandler p0);
+    public static void RegisterModuleUninitializer(o.EventHandler p0)
+    {
+        // Native code can't call managed code at process exit, so the handler is hooked to the
+        // domain's own unload and exit events.
+        o.AppDomain.CurrentDomain.DomainUnload += p0;
+        o.AppDomain.CurrentDomain.ProcessExit += p0;
+    }
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern void _cexit();
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void* _encode_pointer(void* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void* _decode_pointer(void* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void* _encoded_null();
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern void terminate();
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void* AllocateMemory(uint p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void FreeMemory(void* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void ErrorClear(onmError* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe onmErrorType ErrorGetType(onmError* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int ErrorGetCode(onmError* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void ErrorSet(onmError* p0, onmErrorType p1, int p2);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe onmError* ErrorConstruct(onmError* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe uint SocketGetHandle(onmAmsSocket* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void BufferClear(onmAmsBuffer* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe onmAmsBuffer* BufferConstruct(onmAmsBuffer* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void BufferDestruct(onmAmsBuffer* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void IdClear(onmAmsId* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe onmAmsId* IdConstruct(onmAmsId* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void OpenRequestClear(onmAmsOpenRequest* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe onmAmsRemoveRequest* RemoveRequestConstruct(onmAmsRemoveRequest* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe onmAmsRenameRequest* RenameRequestConstruct(onmAmsRenameRequest* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe onmAmsExistsRequest* ExistsRequestConstruct(onmAmsExistsRequest* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe onmAmsListDirRequest* ListDirRequestConstruct(onmAmsListDirRequest* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void ReplIdClear(onmAmsReplId* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe onmAmsReplId* ReplIdConstruct(onmAmsReplId* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe onmAmsOpenRequest* OpenRequestConstruct(onmAmsOpenRequest* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe onmAmsResync* ResyncConstruct(onmAmsResync* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void ResyncDestruct(onmAmsResync* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe onmAmsStartResyncRequest* StartResyncRequestConstruct(onmAmsStartResyncRequest* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe sbyte* PackageBufferData(CPackageBuffer* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int PackageBufferLength(CPackageBuffer* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe CPackageBuffer* PackageBufferConstruct(CPackageBuffer* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe onmAmsMsgHeader* PackageBufferInHeader(CPackageBufferIn* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe sbyte* PackageBufferInData(CPackageBufferIn* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void PackageBufferInSkip(CPackageBufferIn* p0, int p1);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe CPackageBufferIn* PackageBufferInConstruct(CPackageBufferIn* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe StdLib.NativeString* StringConstruct(StdLib.NativeString* p0, StdLib.NativeString* p1);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void StringDestruct(StdLib.NativeString* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe sbyte* StringCStr(StdLib.NativeString* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe StdLib.NativeBuffer* NativeBufferConstruct(StdLib.NativeBuffer* p0, StdLib.NativeBuffer* p1);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe StdLib.NativeString* StringConstruct(StdLib.NativeString* p0, sbyte* p1);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void onmFreeMsg(onmAmsMsgType p0, void* p1);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void* @new(uint p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe ovpUpdateSyncRetval ovpUpdateSync(ovpViewArg* p0, uint p1);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int DestroyWindow(HWND__* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern void onmProcessInit();
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int RegCloseKey(HKEY__* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern ovpGetViewRetval ovpGetView(uint p0, uint p1, uint p2);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void onmGetLastError(onmError* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern int __CxxQueryExceptionSize();
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int onmCopy(sbyte* p0, sbyte* p1, sbyte* p2, sbyte* p3);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int __CxxDetectRethrow(void* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int onmGetHostName(sbyte* p0, int p1);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int CloseHandle(void* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int onmLocalRename(sbyte* p0, sbyte* p1);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void ocmSessionCurrentSet(ocmSession* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int onmAmsIsCurrentlyRunning(sbyte* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     [return: t.MarshalAs(t.UnmanagedType.U1)]
     public static extern bool ocmProcessTerminating();
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern void oehProcessInit();
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void Package_Msg(CPackageBuffer* p0, onmAmsMsgType p1, void* p2);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern uint GetCurrentThreadId();
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void DeleteCriticalSection(_RTL_CRITICAL_SECTION* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int ResyncOpen(onmAmsResync* p0, sbyte* p1, sbyte* p2, uint p3, uint p4, uint p5, ovpViewId* p6, ovpViewArg* p7, int p8, ovpCheckResyncRetval* p9);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int ResyncWrite(onmAmsResync* p0, onmFileOffset p1, sbyte* p2, uint p3, uint p4, ovpViewId* p5);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int ResyncGetSize(onmAmsResync* p0, onmFileOffset* p1);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int ResyncClose(onmAmsResync* p0, int p1, uint p2, uint p3, uint p4);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void ExistsRequestDestruct(onmAmsExistsRequest* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int GetMessageW(tagMSG* p0, HWND__* p1, uint p2, uint p3);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern void PostQuitMessage(int p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int ovpCopyArg(ovpViewArg* p0, ovpViewArg* p1);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void onmGetAmsPort(ushort* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void ovpInitArg(ovpViewArg* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void IdDestruct(onmAmsId* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void _CxxThrowException(void* p0, _s__ThrowInfo* p1);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern uint NetToHostLong(uint p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int PostMessageW(HWND__* p0, uint p1, uint p2, int p3);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int onmAmsKill(sbyte* p0, int p1, onmAmsStopResult* p2);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int RegOpenKeyExW(HKEY__* p0, char* p1, uint p2, uint p3, HKEY__** p4);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern int onmGetLastErrorCode();
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     [return: t.MarshalAs(t.UnmanagedType.U1)]
     public static extern unsafe bool onmSameHost(sbyte* p0, sbyte* p1);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe ovpCheckViewIdRetval ovpCheckViewId(ovpViewId* p0, uint p1);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int ost_insert(ost_table* p0, sbyte* p1, sbyte* p2);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int SetCurrentDirectoryW(char* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int onmSendMsg(onmAmsSocket* p0, onmAmsMsgType p1, void* p2);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void ost_free_table(ost_table* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void OpenRequestDestruct(onmAmsOpenRequest* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe ovpCommitInviteRetval ovpCommitInvite(ovpViewArg* p0, uint p1, uint p2);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe HICON__* LoadCursorW(HINSTANCE__* p0, char* p1);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int select(int p0, fd_set* p1, fd_set* p2, fd_set* p3, timeval* p4);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void* CreateSemaphoreW(_SECURITY_ATTRIBUTES* p0, int p1, int p2, char* p3);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern void ocmProcessInit();
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern int WSAGetLastError();
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void EnterCriticalSection(_RTL_CRITICAL_SECTION* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe ovpAbortInviteRetval ovpAbortInvite(ovpViewId* p0, uint p1);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void ReplIdDestruct(onmAmsReplId* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void RenameRequestDestruct(onmAmsRenameRequest* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void __CxxUnregisterExceptionObject(void* p0, int p1);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int ovpCopyId(ovpViewId* p0, ovpViewId* p1);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void delete(void* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern int _purecall();
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern ushort ntohs(ushort p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern uint GetLastError();
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void onmSetAmsId(onmAmsId* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe onmFileDesc* onmOpen(sbyte* p0, sbyte* p1, int p2, uint p3);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int ReleaseSemaphore(void* p0, int p1, int* p2);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     [return: t.MarshalAs(t.UnmanagedType.U1)]
     public static extern unsafe bool onmDecrypt_credential(onmAmsMsgHeader* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int __CxxExceptionFilter(void* p0, void* p1, int p2, void* p3);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     [return: t.MarshalAs(t.UnmanagedType.U1)]
     public static extern unsafe bool onmIsThisServer(sbyte* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void FreeString(void* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern void ocmProcessTermAll();
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe ovpNewInviteRetval ovpNewInvite(ovpViewId* p0, uint p1);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe sbyte* ossPathName(sbyte* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void ResyncOpenRequestDestruct(onmAmsResyncOpenRequest* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern int ovpFileSynced(uint p0, uint p1, uint p2);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern void _invalid_parameter_noinfo();
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void ovpDtorId(ovpViewId* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern void opiProcessInit();
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void RemoveRequestDestruct(onmAmsRemoveRequest* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe ovpCreateFileRetval ovpCreateFile(ovpViewArg* p0, uint p1, int p2);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void LeaveCriticalSection(_RTL_CRITICAL_SECTION* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int ovpGetViewInternal(uint p0, uint p1, uint p2, ovpViewArg* p3);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int ReceiveData(uint p0, sbyte* p1, int p2, int p3);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int GetWindowLongW(HWND__* p0, int p1);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void ocmSessionDestroy(ocmSession* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void StartResyncRequestDestruct(onmAmsStartResyncRequest* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int RegQueryValueExW(HKEY__* p0, char* p1, uint* p2, uint* p3, byte* p4, uint* p5);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int ost_delete(ost_table* p0, sbyte** p1, sbyte** p2);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe ovpCheckResyncRetval ovpCheckResync(uint p0, uint p1, uint p2, ovpViewId* p3, ovpViewArg* p4);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void ovpDtorArg(ovpViewArg* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void* oosMalloc(uint p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int ost_lookup(ost_table* p0, sbyte* p1, sbyte** p2);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int SetWindowLongW(HWND__* p0, int p1, int p2);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void InitializeCriticalSection(_RTL_CRITICAL_SECTION* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void* oosRealloc(void* p0, uint p1);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int ost_find(ost_table* p0, sbyte* p1, sbyte*** p2);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int atoi(sbyte* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int onmSendHeartBeat(onmAmsSocket* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int onmReceiveMessageHeader(onmAmsSocket* p0, [t.MarshalAs(t.UnmanagedType.U1)] bool p1, onmAmsMsgHeader* p2, [t.MarshalAs(t.UnmanagedType.U1)] bool p3);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void ovpInitId(ovpViewId* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int onmGetSize(onmFileDesc* p0, onmFileOffset* p1);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern void WSASetLastError(int p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern int oo_closesocket(uint p0, [t.MarshalAs(t.UnmanagedType.U1)] bool p1);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe onmFileBase* onmLocalFileOpen(sbyte* p0, int p1, uint p2, onmError* p3);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int __CxxRegisterExceptionObject(void* p0, void* p1);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe HINSTANCE__* GetModuleHandleW(char* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe _iobuf* __iob_func();
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int onmSeekRead(onmFileDesc* p0, onmFileOffset p1, sbyte* p2, uint p3);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe onmReadDirBase* onmLocalOpenDir(sbyte* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe uint WaitForSingleObject(void* p0, uint p1);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe HWND__* CreateWindowExW(uint p0, char* p1, char* p2, uint p3, int p4, int p5, int p6, int p7, HWND__* p8, HMENU__* p9, HINSTANCE__* p10, void* p11);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int onmReceiveMessageBody(onmAmsSocket* p0, onmAmsMsgHeader* p1, void* p2);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void ErrorSet(onmError* p0, onmErrorType p1, int p2, sbyte* p3);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe onmAmsSocket* SocketConstruct(onmAmsSocket* p0, uint p1);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe sbyte* SocketGetPeerInfo(onmAmsSocket* p0, Native.HostNameBuffer* p1);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern void ocmThreadInit();
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe ocmSession* ocmSessionCurrentGetFunction();
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int Unpackage_Msg(CPackageBufferIn* p0, void* p1);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe ushort RegisterClassW(tagWNDCLASSW* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void onmFileOffset_add32(onmFileOffset* p0, uint p1);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int WSAAsyncSelect(uint p0, HWND__* p1, uint p2, int p3);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe sbyte* oo_strdup(sbyte* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe sbyte* onmGetLastErrorString();
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern void onmProcessInitParam(uint p0);
@@ -900,165 +930,185 @@ internal partial class Module1
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void* AllocateUnmanaged(uint p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void ListDirRequestDestruct(onmAmsListDirRequest* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void oosFree(void* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int onmLocalRemove(sbyte* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int onmGetRpcTimeout(onmSessionData* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int onmClose(onmFileDesc* p0, [t.MarshalAs(t.UnmanagedType.U1)] bool p1);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void onmSetRpcTimeout(int p0, onmSessionData* p1);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe StdLib.exception* ExceptionConstruct(StdLib.exception* p0, StdLib.exception* p1);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe StdLib.exception* ExceptionConstruct(StdLib.exception* p0, sbyte** p1);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe StdLib.exception* ExceptionConstruct(StdLib.exception* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void ExceptionDestruct(StdLib.exception* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe sbyte* ExceptionWhat(StdLib.exception* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe ovpDeleteFileRetval ovpDeleteFile(ovpViewId* p0, uint p1);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern void onmSetThisServer(int p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int DefWindowProcW(HWND__* p0, uint p1, uint p2, int p3);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe onmFileExistence onmLocalExists(sbyte* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int DispatchMessageW(tagMSG* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe sbyte* oocvGetArchStr(ocvMachType p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe uint GetWindowsDirectoryA(sbyte* p0, uint p1);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern void abort();
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int ioctlsocket(uint p0, int p1, uint* p2);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe sbyte* getenv(sbyte* p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern uint htonl(uint p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int setsockopt(uint p0, int p1, int p2, sbyte* p3, int p4);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int BindSocket(uint p0, sockaddr* p1, int p2);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern uint socket(int p0, int p1, int p2);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern int listen(uint p0, int p1);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe uint accept(uint p0, sockaddr* p1, int* p2);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int vfprintf(_iobuf* p0, sbyte* p1, sbyte* p2);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int getpeername(uint p0, sockaddr* p1, int* p2);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern unsafe sbyte* inet_ntoa(in_addr p0);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern void onmSignalDoSError(uint p0, ooDoSType p1, uint p2, int p3, int p4);
 
-    [t.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
     [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
     [u.SuppressUnmanagedCodeSecurity]
     public static extern uint oosMillisecondTime();
+
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
+    [u.SuppressUnmanagedCodeSecurity]
+    public static extern unsafe ocmSession* ocmSessionCreate(ocmComponentIndex p0);
+
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
+    [u.SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void syslog(int p0, sbyte* p1);
+
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
+    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
+    [u.SuppressUnmanagedCodeSecurity]
+    public static extern unsafe ost_table* ost_new_table(uint p0, ost_compare_func p1, ost_hash_func p2);
+
+    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
+    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
+    [u.SuppressUnmanagedCodeSecurity]
+    public static extern unsafe StdLib.NativeBuffer* amp(StdLib.NativeBuffer* p0, StdLib.NativeBuffer* p1);
 
     [return: t.MarshalAs(t.UnmanagedType.U1)]
     internal static bool IsDllMainUnset()
@@ -1356,6 +1406,147 @@ internal partial class Module1
         // Returns 1 even when atexit setup failed, unlike _initatexit_m, which reports 0 in that
         // case.
         return 1;
+    }
+
+    [r.ModuleInitializer]
+    internal static unsafe void ModuleConstructor()
+    {
+        // What the C++ module constructor did: start the module, with a handle cell that carries
+        // the message of the stage reached.
+        Runtime2.LanguageSupport languageSupport;
+        LoadLanguageSupport(&languageSupport);
+        try
+        {
+            InitializeCppModule(&languageSupport);
+        }
+        finally
+        {
+            ReleaseLanguageSupport(&languageSupport);
+        }
+    }
+
+    internal static unsafe void InitializeModule(Runtime2.LanguageSupport* p)
+    {
+        FailAppDomainInit(p);
+        SetHandleMessage((HandleCell*)p, "The C++ module failed to load during native initialization.\n");
+        // The native start runs once per process: its exit table, then the module's C++ initializer.
+        if (__native_startup_state == __enative_startup_state.uninitialized)
+        {
+            _initatexit_m();
+            InitializeProcess();
+            __native_startup_state = __enative_startup_state.initialized;
+            nativeCrtStarted = true;
+        }
+        SetHandleMessage((HandleCell*)p, "The C++ module failed to load during appdomain initialization.\n");
+        _initatexit_app_domain();
+        RegisterAppDomainAtexit();
+        appDomainActive = true;
+        appExitFlag = 1;
+        FailUnloadRegistration(p);
+    }
+
+    [return: t.MarshalAs(t.UnmanagedType.U1)]
+    internal static bool IsDefaultDomain()
+    {
+        return o.AppDomain.CurrentDomain.IsDefaultAppDomain();
+    }
+
+    [return: t.MarshalAs(t.UnmanagedType.U1)]
+    internal static bool IsNonDefaultDomain()
+    {
+        return !IsDefaultDomain();
+    }
+
+    internal static void InitializeDefaultDomain()
+    {
+        if (IsDefaultDomain())
+            defaultDomainActive = true;
+    }
+
+    internal static void AppDomainExitHandler()
+    {
+        // The last entry of the appdomain's exit table to run: the domain is no longer active.
+        if (IsDefaultDomain())
+            defaultDomainActive = false;
+        appDomainActive = false;
+    }
+
+    internal static unsafe void UnloadModule()
+    {
+        if (ShouldRunExitCallbacks())
+            RunExitCallbacks(null);
+    }
+
+    [return: t.MarshalAs(t.UnmanagedType.U1)]
+    internal static bool IsAtexitReady()
+    {
+        return ioFlag;
+    }
+
+    internal static void PrepareAtexit()
+    {
+        // The exit tables may be made from now on.
+        ioFlag = true;
+    }
+
+    internal static unsafe int _atexit_m(delegate*<void> func)
+    {
+        return AddExitCallback(onexitBegin, ref onexitEnd, exitListSize, func);
+    }
+
+    internal static unsafe int _atexit_m_appdomain(delegate*<void> func)
+    {
+        return AddExitCallback(__onexitbegin_app_domain, ref __onexitend_app_domain, __exit_list_size_app_domain, func);
+    }
+
+    internal static unsafe void _exit_callback()
+    {
+        RunExitTable(ref onexitBegin, ref onexitEnd);
+    }
+
+    internal static unsafe void _app_exit_callback()
+    {
+        RunExitTable(ref __onexitbegin_app_domain, ref __onexitend_app_domain);
+    }
+
+    internal static unsafe int AddExitCallback(void* encodedBegin, ref void* encodedEnd, uint size, delegate*<void> func)
+    {
+        // The table's ends are kept encoded, and a table not made yet is null. size counts the
+        // table's 32-bit words; a full table refuses the callback. The tables are typed void*:
+        // Mono fails on any pointer to a function pointer type.
+        if (encodedBegin == null)
+            return -1;
+        var begin = (void**)_decode_pointer(encodedBegin);
+        var end = (void**)_decode_pointer(encodedEnd);
+        if ((nint)(end + 1) - (nint)begin > size * 4)
+            return -1;
+        *end = func;
+        encodedEnd = _encode_pointer(end + 1);
+        return 0;
+    }
+
+    internal static unsafe void RunExitTable(ref void* encodedBegin, ref void* encodedEnd)
+    {
+        // Runs the callbacks last registered first, then frees the table. It is unset before they
+        // run, so a table runs once.
+        if (encodedBegin == null)
+            return;
+        var begin = (void**)_decode_pointer(encodedBegin);
+        var end = (void**)_decode_pointer(encodedEnd);
+        encodedBegin = null;
+        encodedEnd = null;
+        while (end != begin)
+        {
+            end--;
+            ((delegate*<void>)*end)();
+        }
+        t.Marshal.FreeHGlobal((o.IntPtr)begin);
+    }
+
+    internal static unsafe void StoreHandleValue(Runtime2.GcHandleSlot* p, object value)
+    {
+        // The slot holds the 32-bit value of a GC handle to value.
+        *((int*)p) = (int)t.GCHandle.ToIntPtr(t.GCHandle.Alloc(value));
     }
 
     [p.DebuggerStepThrough()]
@@ -1934,7 +2125,7 @@ internal partial class Module1
     internal static unsafe CThreadException* ThreadExceptionConstruct(CThreadException* p, sbyte* msg, int errn)
     {
         *((sbyte**)p) = msg;
-        *(int*)((nint)p + 4) = errn;
+        *(int*)((nint)p + 8) = errn;
         return p;
     }
 
@@ -1986,7 +2177,8 @@ internal partial class Module1
     internal static unsafe CThreadStartData* ThreadStartDataConstruct(CThreadStartData* p)
     {
         *((int*)p) = 0;
-        *(int*)((nint)p + 4) = 0x0BADF00D;
+        *(int*)((nint)p + 4) = 0;
+        *(int*)((nint)p + 8) = 0x0BADF00D;
         return p;
     }
 
@@ -2002,15 +2194,16 @@ internal partial class Module1
 
     internal static unsafe uint ThreadStartDataSetExitCode(CThreadStartData* p, int in_exit_code)
     {
-        *(int*)((nint)p + 4) = in_exit_code;
+        *(int*)((nint)p + 8) = in_exit_code;
         return (uint)in_exit_code;
     }
 
     internal static unsafe CThread* ThreadConstruct(CThread* p)
     {
         *(int*)((nint)p + 8) = 0;
-        *(int*)((nint)p + 8 + 4) = 0x0BADF00D;
-        *(int*)((nint)p + 16) = 0;
+        *(int*)((nint)p + 12) = 0;
+        *(int*)((nint)p + 8 + 8) = 0x0BADF00D;
+        *(int*)((nint)p + 20) = 0;
         *((int*)p) = 0;
         *(int*)((nint)p + 4) = 0;
         return p;
@@ -2114,11 +2307,21 @@ internal partial class Module1
         *(int*)((nint)p + 8) = 0;
         *(int*)((nint)p + 12) = 0;
         *(int*)((nint)p + 20) = -1;
+        *(sbyte**)((nint)p + 24) = null;
     }
 
     internal static unsafe void ConnectionEntryDestruct(ConnectionEntry* p)
     {
         ReleaseConnectionEntry(p);
+    }
+
+    internal static unsafe void ReleaseConnectionEntry(ConnectionEntry* p)
+    {
+        // The name and host are cleared once freed, so a second release frees nothing.
+        FreeString(GetConnectionName(p));
+        FreeString(GetConnectionHost(p));
+        *((sbyte**)p) = null;
+        *(sbyte**)((nint)p + 24) = null;
     }
 
     internal static unsafe sbyte* GetConnectionName(ConnectionEntry* p)
@@ -2173,6 +2376,7 @@ internal partial class Module1
         if (session != null)
             ocmSessionDestroy(session);
         *((int*)p) = 0;
+        *(int*)((nint)p + 4) = 0;
     }
 
     internal static unsafe void DisposeMySessionAgain(CMySession* p)
@@ -2182,6 +2386,7 @@ internal partial class Module1
         if (session != null)
             ocmSessionDestroy(session);
         *((int*)p) = 0;
+        *(int*)((nint)p + 4) = 0;
     }
 
     internal static unsafe void WorkerQueueDataInit(CWorkerQueueData* p)
@@ -2228,8 +2433,8 @@ internal partial class Module1
 
     internal static unsafe void HandleRenameRequest(uint sock, onmAmsRenameRequest* request, onmAmsRenameResult* result)
     {
-        // The rename request holds the old path at offset 0 and the new path at offset 4.
-        sbyte* newName = *(sbyte**)((nint)request + 4);
+        // The rename request holds the old path at offset 0 and the new path at offset 8.
+        sbyte* newName = *(sbyte**)((nint)request + 8);
         if (onmLocalRename(*(sbyte**)request, newName) != 0)
             onmGetLastError((onmError*)result);
         else
@@ -2268,6 +2473,12 @@ internal partial class Module1
             ErrorClear((onmError*)result);
     }
 
+    internal static unsafe int ValidateReplId(onmAmsReplId* replId)
+    {
+        // The replication id begins with its view id, checked with no flags.
+        return (int)ovpCheckViewId((ovpViewId*)replId, 0u);
+    }
+
     internal static unsafe onmAmsOpenResult* OpenResultConstruct(onmAmsOpenResult* p)
     {
         ErrorConstruct((onmError*)((nint)p + 4));
@@ -2277,27 +2488,28 @@ internal partial class Module1
     internal static unsafe void FreeListDirResult(onmAmsListDirResult* list_dir_result)
     {
         // The list head is at offset 4. Each node holds a name pointer at offset 0 and a next
-        // pointer at offset 4.
+        // pointer at offset 8.
         onmAmsStringListEntry* list_entry = *(onmAmsStringListEntry**)((nint)list_dir_result + 4);
         if (list_entry != null)
         {
             onmAmsStringListEntry* next;
             do
             {
-                uint name = (uint)(*(int*)list_entry);
+                nuint name = *(nuint*)list_entry;
                 // A node with no name still gets its node memory freed; only the string free is
                 // skipped.
                 if (name != 0u)
                     FreeString((void*)name);
                 // next is read before the node is freed, because the node's memory is gone after
                 // FreeMemory.
-                next = *(onmAmsStringListEntry**)((nint)list_entry + 4);
+                next = *(onmAmsStringListEntry**)((nint)list_entry + 8);
                 FreeMemory((void*)list_entry);
                 list_entry = next;
             } while (next != null);
         }
         *((int*)list_dir_result) = 0;
         *(int*)((nint)list_dir_result + 4) = 0;
+        *(int*)((nint)list_dir_result + 8) = 0;
     }
 
     [return: t.MarshalAs(t.UnmanagedType.U1)]
@@ -2320,7 +2532,7 @@ internal partial class Module1
 
     internal static unsafe onmAmsListDirResult* ListDirResultConstruct(onmAmsListDirResult* p)
     {
-        ErrorConstruct((onmError*)((nint)p + 8));
+        ErrorConstruct((onmError*)((nint)p + 12));
         return p;
     }
 
@@ -2498,6 +2710,13 @@ internal partial class Module1
         return SocketGetPeerInfo((onmAmsSocket*)p, host_buf);
     }
 
+    internal static unsafe sbyte* connectionGetInfo(uint sock, Native.HostNameBuffer* host_buf)
+    {
+        // The name the server's connection table holds for the socket, or null.
+        ConnectionEntry* entry = LookupConnection(ServerConnectionTable(), &sock);
+        return entry != null ? GetConnectionName(entry) : null;
+    }
+
     internal static unsafe void WorkerQueueDataDestruct(CWorkerQueueData* p)
     {
         uint handle = (uint)(*(int*)p);
@@ -2511,6 +2730,25 @@ internal partial class Module1
     internal static unsafe void ServerAcceptSocket(AmsServer* p, uint sock)
     {
         AcceptClientSocket(p, sock);
+    }
+
+    internal static unsafe void AcceptClientSocket(AmsServer* p, uint sock)
+    {
+        // The entry is keyed by its own socket field, which lives as long as the entry.
+        ConnectionEntry* entry = ConnectionEntryConstruct((ConnectionEntry*)@new(32u));
+        *(uint*)((nint)entry + 8) = sock;
+        ConnectionHashTableInsert((ConnectionHashTable*)ServerConnectionTable(), (uint*)((nint)entry + 8), entry);
+    }
+
+    internal static unsafe CConnectionTable* ServerConnectionTable()
+    {
+        // Made on first use; like the other tables it keeps its hash table at offset 4.
+        if (connectionTable == null)
+        {
+            connectionTable = (CConnectionTable*)@new(12u);
+            *(ost_table**)((nint)connectionTable + 4) = ost_new_table(97u, socketKeyCompare, socketKeyHash);
+        }
+        return connectionTable;
     }
 
     internal static unsafe void LogServerError(AmsServer* p, uint errorN, sbyte* message)
@@ -2605,6 +2843,7 @@ internal partial class Module1
             // After closing, the field is cleared so later Close or Destruct calls do nothing.
             result = onmClose(fd, false);
             *((int*)p) = 0;
+            *(int*)((nint)p + 4) = 0;
         }
         return result;
     }
@@ -2612,6 +2851,7 @@ internal partial class Module1
     internal static unsafe onmCFile* CFileConstruct(onmCFile* p)
     {
         *((int*)p) = 0;
+        *(int*)((nint)p + 4) = 0;
         return p;
     }
 
@@ -2622,6 +2862,7 @@ internal partial class Module1
         {
             onmClose(fd, false);
             *((int*)p) = 0;
+            *(int*)((nint)p + 4) = 0;
         }
     }
 
@@ -2671,7 +2912,7 @@ internal partial class Module1
 
     internal static unsafe StdLib.UIntSet.iterator* SetEnd(StdLib.UIntSet* p, StdLib.UIntSet.iterator* t)
     {
-        *(int*)((nint)t + 4) = *(int*)((nint)p + 4);
+        *(nint*)((nint)t + 8) = *(nint*)((nint)p + 4);
         *((StdLib.UIntSet**)t) = p;
         return t;
     }
@@ -2684,7 +2925,7 @@ internal partial class Module1
         // are compared.
         if (owner == 0u || (int)owner != *(int*)_Right)
             _invalid_parameter_noinfo();
-        return *(int*)((nint)p + 4) != *(int*)((nint)_Right + 4);
+        return *(nint*)((nint)p + 8) != *(nint*)((nint)_Right + 8);
     }
 
     internal static unsafe int RemoteAddressTableInsert(RemoteAddressTable* p, uint* key, remoteAddressEntry* value)
@@ -2704,7 +2945,7 @@ internal partial class Module1
 
     internal static unsafe uint* NodeValue(StdLib.TreeNodeBase._Node* _Pnode)
     {
-        return (uint*)((nint)_Pnode + 12);
+        return (uint*)((nint)_Pnode + 20);
     }
 
     internal static unsafe StdLib.TreeNodeBase._Node** NodeLeft(StdLib.TreeNodeBase._Node* _Pnode)
@@ -2724,18 +2965,66 @@ internal partial class Module1
         StdLib.TreeNodeBase._Node* head = AllocateHeadNode(p);
         *(StdLib.TreeNodeBase._Node**)((nint)p + 4) = head;
         *(sbyte*)((nint)head + 17) = 1;
-        *(StdLib.TreeNodeBase._Node**)((nint)head + 4) = head;
+        *(StdLib.TreeNodeBase._Node**)((nint)head + 24) = head;
         *(StdLib.TreeNodeBase._Node**)head = head;
         *(StdLib.TreeNodeBase._Node**)((nint)head + 8) = head;
-        *(int*)((nint)p + 8) = 0;
+        *(int*)((nint)p + 12) = 0;
         return p;
+    }
+
+    internal static unsafe StdLib.TreeNodeBase._Node* AllocateHeadNode(StdLib.UIntSet* p)
+    {
+        // A black (1) node with no links; SetConstruct makes it the head sentinel.
+        var node = (StdLib.TreeNodeBase._Node*)@new(32u);
+        *NodeLeft(node) = null;
+        *NodeParent(node) = null;
+        *NodeRight(node) = null;
+        *NodeColor(node) = 1;
+        *NodeIsNil(node) = 0;
+        return node;
+    }
+
+    internal static unsafe StdLib.TreeNodeBase._Node* FindLowerBoundNode(StdLib.UIntSet* p, uint* _Keyval)
+    {
+        // The first node whose key is not less than _Keyval, or the head when there is none.
+        StdLib.TreeNodeBase._Node* node = *(StdLib.TreeNodeBase._Node**)((nint)p + 4);
+        StdLib.TreeNodeBase._Node* current = *SetRoot(p);
+        while (*NodeIsNil(current) == 0)
+        {
+            if (KeyLess((StdLib.UIntLess*)p, NodeKey(current), _Keyval))
+                current = *NodeRight(current);
+            else
+            {
+                node = current;
+                current = *NodeLeft(current);
+            }
+        }
+        return node;
+    }
+
+    internal static unsafe StdLib.TreeNodeBase._Node* FindUpperBoundNode(StdLib.UIntSet* p, uint* _Keyval)
+    {
+        // The first node whose key is greater than _Keyval, or the head when there is none.
+        StdLib.TreeNodeBase._Node* node = *(StdLib.TreeNodeBase._Node**)((nint)p + 4);
+        StdLib.TreeNodeBase._Node* current = *SetRoot(p);
+        while (*NodeIsNil(current) == 0)
+        {
+            if (KeyLess((StdLib.UIntLess*)p, _Keyval, NodeKey(current)))
+            {
+                node = current;
+                current = *NodeLeft(current);
+            }
+            else
+                current = *NodeRight(current);
+        }
+        return node;
     }
 
     internal static unsafe StdLib.UIntSet.iterator* SetLowerBound(StdLib.UIntSet* p, StdLib.UIntSet.iterator* t, uint* _Keyval)
     {
         StdLib.TreeNodeBase._Node* node = FindLowerBoundNode(p, _Keyval);
         *((int*)t) = 0;
-        *(StdLib.TreeNodeBase._Node**)((nint)t + 4) = node;
+        *(StdLib.TreeNodeBase._Node**)((nint)t + 8) = node;
         // The iterator records its owning set. A null owner raises the invalid-parameter handler
         // rather than building an unowned iterator.
         if (p == null)
@@ -2746,7 +3035,7 @@ internal partial class Module1
 
     internal static unsafe StdLib.TreeNodeBase._Node** SetRoot(StdLib.UIntSet* p)
     {
-        return (StdLib.TreeNodeBase._Node**)((nint)(*(StdLib.TreeNodeBase._Node**)((nint)p + 4)) + 4);
+        return (StdLib.TreeNodeBase._Node**)((nint)(*(StdLib.TreeNodeBase._Node**)((nint)p + 4)) + 24);
     }
 
     internal static unsafe uint* IdentityKey(uint* _Val)
@@ -2768,7 +3057,7 @@ internal partial class Module1
     internal static unsafe StdLib.UIntSet.iterator* IteratorConstruct(StdLib.UIntSet.iterator* p, StdLib.TreeNodeBase._Node* _Pnode, StdLib.UIntSet* _Plist)
     {
         *((int*)p) = 0;
-        *(StdLib.TreeNodeBase._Node**)((nint)p + 4) = _Pnode;
+        *(StdLib.TreeNodeBase._Node**)((nint)p + 8) = _Pnode;
         if (_Plist == null)
             _invalid_parameter_noinfo();
         *((StdLib.UIntSet**)p) = _Plist;
@@ -2781,18 +3070,72 @@ internal partial class Module1
         return p;
     }
 
+    internal static unsafe void AdvanceConstIterator(StdLib.UIntSet.const_iterator* p)
+    {
+        // The next node is the smallest of the right subtree, or else the first ancestor reached
+        // from its left side; after the largest comes the head (the end), which can't advance.
+        StdLib.TreeNodeBase._Node* node = IteratorNode(p);
+        if (*NodeIsNil(node) != 0)
+        {
+            _invalid_parameter_noinfo();
+            return;
+        }
+        if (*NodeIsNil(*NodeRight(node)) == 0)
+        {
+            node = *NodeRight(node);
+            while (*NodeIsNil(*NodeLeft(node)) == 0)
+                node = *NodeLeft(node);
+        }
+        else
+        {
+            StdLib.TreeNodeBase._Node* parent;
+            while (*NodeIsNil(parent = *NodeParent(node)) == 0 && node == *NodeRight(parent))
+                node = parent;
+            node = parent;
+        }
+        *(StdLib.TreeNodeBase._Node**)((nint)p + 8) = node;
+    }
+
+    internal static unsafe void RetreatConstIterator(StdLib.UIntSet.const_iterator* p)
+    {
+        // The mirror of AdvanceConstIterator; the end steps back to the largest. Nothing comes
+        // before the smallest: that step is refused and the iterator stays.
+        StdLib.TreeNodeBase._Node* node = IteratorNode(p);
+        if (*NodeIsNil(node) != 0)
+            node = *NodeRight(node);
+        else if (*NodeIsNil(*NodeLeft(node)) == 0)
+        {
+            node = *NodeLeft(node);
+            while (*NodeIsNil(*NodeRight(node)) == 0)
+                node = *NodeRight(node);
+        }
+        else
+        {
+            StdLib.TreeNodeBase._Node* parent;
+            while (*NodeIsNil(parent = *NodeParent(node)) == 0 && node == *NodeLeft(parent))
+                node = parent;
+            node = parent;
+        }
+        if (*NodeIsNil(node) != 0)
+        {
+            _invalid_parameter_noinfo();
+            return;
+        }
+        *(StdLib.TreeNodeBase._Node**)((nint)p + 8) = node;
+    }
+
     [return: t.MarshalAs(t.UnmanagedType.U1)]
     internal static unsafe bool IteratorEqual(StdLib.UIntSet.const_iterator* p, StdLib.UIntSet.const_iterator* _Right)
     {
         uint owner = (uint)(*(int*)p);
         if (owner == 0u || (int)owner != *(int*)_Right)
             _invalid_parameter_noinfo();
-        return *(int*)((nint)p + 4) == *(int*)((nint)_Right + 4);
+        return *(nint*)((nint)p + 8) == *(nint*)((nint)_Right + 8);
     }
 
     internal static unsafe StdLib.TreeNodeBase._Node* IteratorNode(StdLib.UIntSet.const_iterator* p)
     {
-        return *(StdLib.TreeNodeBase._Node**)((nint)p + 4);
+        return *(StdLib.TreeNodeBase._Node**)((nint)p + 8);
     }
 
     internal static unsafe void RemoteAddressTableDestruct(RemoteAddressTable* p)
@@ -2801,6 +3144,7 @@ internal partial class Module1
         // nothing.
         ost_table* table = *(ost_table**)((nint)p + 4);
         *(int*)((nint)p + 4) = 0;
+        *(int*)((nint)p + 8) = 0;
         if (table != null)
             ost_free_table(table);
     }
@@ -2809,6 +3153,7 @@ internal partial class Module1
     {
         ost_table* table = *(ost_table**)((nint)p + 4);
         *(int*)((nint)p + 4) = 0;
+        *(int*)((nint)p + 8) = 0;
         if (table != null)
             ost_free_table(table);
     }
@@ -2824,9 +3169,9 @@ internal partial class Module1
 
     internal static unsafe CWorkerQueueData* WorkerQueuePop(WorkerQueue* p)
     {
-        // The head index is kept at offset 428, and slot pointers start at offset 0, 4 bytes each.
+        // The head index is kept at offset 428, and slot pointers start at offset 440, 8 bytes each.
         int head = *(int*)((nint)p + 428);
-        CWorkerQueueData* item = *(CWorkerQueueData**)(head * 4 + (nint)p);
+        CWorkerQueueData* item = *(CWorkerQueueData**)(head * 8 + (nint)p + 440);
         int next = head + 1;
         *(int*)((nint)p + 428) = next % 100;
         *(int*)((nint)p + 436) = *(int*)((nint)p + 436) - 1;
@@ -2847,12 +3192,12 @@ internal partial class Module1
 
     internal static unsafe StdLib.TreeNodeBase._Node** NodeParent(StdLib.TreeNodeBase._Node* _Pnode)
     {
-        return (StdLib.TreeNodeBase._Node**)((nint)_Pnode + 4);
+        return (StdLib.TreeNodeBase._Node**)((nint)_Pnode + 24);
     }
 
     internal static unsafe uint* NodeKey(StdLib.TreeNodeBase._Node* _Pnode)
     {
-        return (uint*)((nint)_Pnode + 12);
+        return (uint*)((nint)_Pnode + 20);
     }
 
     internal static unsafe uint SetMaxSize(StdLib.UIntSet* p)
@@ -2865,7 +3210,7 @@ internal partial class Module1
     {
         StdLib.TreeNodeBase._Node* node = FindUpperBoundNode(p, _Keyval);
         *((int*)t) = 0;
-        *(StdLib.TreeNodeBase._Node**)((nint)t + 4) = node;
+        *(StdLib.TreeNodeBase._Node**)((nint)t + 8) = node;
         if (p == null)
             _invalid_parameter_noinfo();
         *((StdLib.UIntSet**)t) = p;
@@ -2905,7 +3250,7 @@ internal partial class Module1
     internal static unsafe StdLib.UIntSet.const_iterator* ConstIteratorConstruct(StdLib.UIntSet.const_iterator* p, StdLib.TreeNodeBase._Node* _Pnode, StdLib.UIntSet* _Plist)
     {
         *((int*)p) = 0;
-        *(StdLib.TreeNodeBase._Node**)((nint)p + 4) = _Pnode;
+        *(StdLib.TreeNodeBase._Node**)((nint)p + 8) = _Pnode;
         if (_Plist == null)
             _invalid_parameter_noinfo();
         *((StdLib.UIntSet**)p) = _Plist;
@@ -2975,9 +3320,9 @@ internal partial class Module1
     internal static unsafe StdLib.TreeNodeBase._Node* NodeConstruct(StdLib.TreeNodeBase._Node* p, StdLib.TreeNodeBase._Node* _Larg, StdLib.TreeNodeBase._Node* _Parg, StdLib.TreeNodeBase._Node* _Rarg, uint* _Val, sbyte _Carg)
     {
         *((StdLib.TreeNodeBase._Node**)p) = _Larg;
-        *(StdLib.TreeNodeBase._Node**)((nint)p + 4) = _Parg;
+        *(StdLib.TreeNodeBase._Node**)((nint)p + 24) = _Parg;
         *(StdLib.TreeNodeBase._Node**)((nint)p + 8) = _Rarg;
-        *(int*)((nint)p + 12) = *(int*)_Val;
+        *(int*)((nint)p + 20) = *(int*)_Val;
         *(sbyte*)((nint)p + 16) = _Carg;
         *(sbyte*)((nint)p + 17) = 0;
         return p;
@@ -3009,6 +3354,16 @@ internal partial class Module1
     {
         StdLib.bidirectional_iterator_tag tag = default;
         DistanceBetween(_First, _Last, _Off, tag);
+    }
+
+    internal static unsafe void DistanceBetween(StdLib.UIntSet.iterator _First, StdLib.UIntSet.iterator _Last, uint* _Off, StdLib.bidirectional_iterator_tag tag)
+    {
+        // Adds the steps from _First to _Last to *_Off.
+        while (IteratorNotEqual((StdLib.UIntSet.const_iterator*)&_First, (StdLib.UIntSet.const_iterator*)&_Last))
+        {
+            IteratorIncrement(&_First);
+            (*_Off)++;
+        }
     }
 
     internal static unsafe void SwapBytes(sbyte* _Left, sbyte* _Right)
@@ -3054,6 +3409,7 @@ internal partial class Module1
         *(int*)((nint)p + 8) = 0;
         *(int*)((nint)p + 12) = 0;
         *(int*)((nint)p + 20) = -1;
+        *(sbyte**)((nint)p + 24) = null;
         return p;
     }
 
@@ -3078,7 +3434,7 @@ internal partial class Module1
 
     internal static unsafe sbyte* GetConnectionHost(ConnectionEntry* p)
     {
-        return *(sbyte**)((nint)p + 4);
+        return *(sbyte**)((nint)p + 24);
     }
 
     internal static unsafe void NoOpConnectionSocket(ConnectionEntry* p, uint in_sock)
@@ -3109,6 +3465,27 @@ internal partial class Module1
         ClearConnectionEntries((ConnectionTableBase*)p);
     }
 
+    internal static unsafe ConnectionEntry* FindConnectionEntry(ConnectionTableBase* p, uint* p_socket)
+    {
+        sbyte* entry;
+        if (ost_lookup(*(ost_table**)((nint)p + 4), (sbyte*)p_socket, &entry) != 0)
+            return null;
+        return (ConnectionEntry*)entry;
+    }
+
+    internal static unsafe void ClearConnectionEntries(ConnectionTableBase* p)
+    {
+        // A null key asks ost_delete for any entry, so the loop takes the entries out one by one
+        // until none is left, and frees each.
+        sbyte* key = null;
+        sbyte* entry;
+        while (ost_delete(*(ost_table**)((nint)p + 4), &key, &entry) == 0)
+        {
+            DeleteConnectionEntry((ConnectionEntry*)entry, 1u);
+            key = null;
+        }
+    }
+
     internal static unsafe int ConnectionHashTableInsert(ConnectionHashTable* p, uint* key, ConnectionEntry* value)
     {
         return ost_insert(*(ost_table**)((nint)p + 4), (sbyte*)key, (sbyte*)value);
@@ -3118,6 +3495,7 @@ internal partial class Module1
     {
         ost_table* table = *(ost_table**)((nint)p + 4);
         *(int*)((nint)p + 4) = 0;
+        *(int*)((nint)p + 8) = 0;
         if (table != null)
             ost_free_table(table);
     }

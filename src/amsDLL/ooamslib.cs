@@ -9,6 +9,16 @@ namespace amsDLL
     {
         private ocmSession* session;
 
+        public amsSession()
+        {
+            // Opens a session of the AMS component and makes it the thread's current session, as
+            // InitMySession does for the server.
+            fixed (ocmSession** p = &this.session)
+            {
+                Module1.InitMySession((CMySession*)p);
+            }
+        }
+
         private void anm()
         {
             // Skipped entirely once the process is terminating, leaving the handle set so the
@@ -77,5 +87,89 @@ namespace StdLib
             Module1.amp(p, t);
             return;
         }
+    }
+
+    [NativeCppClass, DebugInfoInPDB, MiscellaneousBits(64)]
+    internal struct UIntSet
+    {
+        // Owner set, then node, 8 bytes each: passed by value.
+        [NativeCppClass, DebugInfoInPDB, MiscellaneousBits(64), StructLayout(LayoutKind.Sequential, Size = 16)]
+        internal struct iterator
+        {
+        }
+
+        [NativeCppClass, DebugInfoInPDB, MiscellaneousBits(64), StructLayout(LayoutKind.Sequential, Size = 16)]
+        internal struct const_iterator
+        {
+        }
+    }
+
+    [NativeCppClass, DebugInfoInPDB, MiscellaneousBits(64)]
+    internal struct TreeNodeBase
+    {
+        [NativeCppClass, DebugInfoInPDB, MiscellaneousBits(64)]
+        internal struct _Node
+        {
+        }
+    }
+
+    [NativeCppClass, DebugInfoInPDB, MiscellaneousBits(64)]
+    internal struct ContainerBase
+    {
+    }
+
+    [NativeCppClass, DebugInfoInPDB, MiscellaneousBits(64)]
+    internal struct NativeString
+    {
+    }
+
+    [NativeCppClass, DebugInfoInPDB, MiscellaneousBits(64)]
+    internal struct NodeAllocator
+    {
+    }
+
+    [NativeCppClass, DebugInfoInPDB, MiscellaneousBits(64)]
+    internal struct NodePtrAllocator
+    {
+    }
+
+    [NativeCppClass, DebugInfoInPDB, MiscellaneousBits(64)]
+    internal struct SetTraits
+    {
+    }
+
+    [NativeCppClass, DebugInfoInPDB, MiscellaneousBits(64)]
+    internal struct TreePtr
+    {
+    }
+
+    [NativeCppClass, DebugInfoInPDB, MiscellaneousBits(64)]
+    internal struct TreeVal
+    {
+    }
+
+    [NativeCppClass, DebugInfoInPDB, MiscellaneousBits(64)]
+    internal struct UIntLess
+    {
+    }
+
+    [NativeCppClass, DebugInfoInPDB, MiscellaneousBits(64)]
+    internal struct _Iterator_base
+    {
+    }
+
+    [NativeCppClass, DebugInfoInPDB, MiscellaneousBits(64)]
+    internal struct bidirectional_iterator_tag
+    {
+    }
+
+    [NativeCppClass, DebugInfoInPDB, MiscellaneousBits(64)]
+    internal struct exception
+    {
+    }
+
+    [NativeCppClass, DebugInfoInPDB, MiscellaneousBits(64)]
+    internal struct logic_error
+    {
     }
 }
