@@ -1562,7 +1562,7 @@ internal partial class Module1
         // A zero slot means no value has been stored and yields null.
         uint handle = (uint)(*(int*)p);
         if (handle != 0u)
-            return (System.ValueType)System.Runtime.InteropServices.GCHandle.FromIntPtr(new System.IntPtr(handle));
+            return (System.ValueType)System.Runtime.InteropServices.GCHandle.FromIntPtr(new System.IntPtr(handle)).Target;
         return null;
     }
 

@@ -79,4 +79,13 @@ public unsafe class ModuleStartTests
         Assert.False(Module1.ocmProcessTerminating());
         Assert.Equal(1, Module1.moduleRefCount);
     }
+
+    [Fact]
+    public void AHandleSlotGivesBackTheValueStoredInIt()
+    {
+        Runtime2.GcHandleSlot slot = default;
+        Assert.Null(Module1.GetHandleValue(&slot));
+        Module1.SetHandleValue(&slot, 42);
+        Assert.Equal(42, Module1.GetHandleValue(&slot));
+    }
 }
