@@ -1,1140 +1,1139 @@
-using o = System;
-using p = System.Diagnostics;
-using r = System.Runtime.CompilerServices;
-using t = System.Runtime.InteropServices;
-using u = System.Security;
+using Diagnostics = System.Diagnostics;
+using CompilerServices = System.Runtime.CompilerServices;
+using InteropServices = System.Runtime.InteropServices;
+using Security = System.Security;
 
 internal partial class Module1
 {
-    [r.FixedAddressValueType]
+    [CompilerServices.FixedAddressValueType]
     internal static int exitGuard;
-    [r.FixedAddressValueType]
+    [CompilerServices.FixedAddressValueType]
     internal static Runtime2.Progress.State workerProgress;
-    [r.FixedAddressValueType]
+    [CompilerServices.FixedAddressValueType]
     internal static bool startupPending;
-    [r.FixedAddressValueType]
+    [CompilerServices.FixedAddressValueType]
     internal static Runtime2.Progress.State loadProgress;
-    [r.FixedAddressValueType]
+    [CompilerServices.FixedAddressValueType]
     internal static int appExitFlag;
-    [r.FixedAddressValueType]
+    [CompilerServices.FixedAddressValueType]
     internal static Runtime2.Progress.State threadProgress;
-    [r.FixedAddressValueType]
+    [CompilerServices.FixedAddressValueType]
     internal static Runtime2.Progress.State unloadProgress;
-    [r.FixedAddressValueType]
+    [CompilerServices.FixedAddressValueType]
     internal static uint __exit_list_size_app_domain;
-    [r.FixedAddressValueType]
+    [CompilerServices.FixedAddressValueType]
     internal static Runtime2.GcHandleSlot valueSlot;
-    [r.FixedAddressValueType]
+    [CompilerServices.FixedAddressValueType]
     internal static unsafe void* __onexitbegin_app_domain;
-    [r.FixedAddressValueType]
+    [CompilerServices.FixedAddressValueType]
     internal static unsafe void* __onexitend_app_domain;
-    [r.FixedAddressValueType]
+    [CompilerServices.FixedAddressValueType]
     internal static uint __native_dllmain_reason = uint.MaxValue;
-    [r.FixedAddressValueType]
+    [CompilerServices.FixedAddressValueType]
     internal static uint __native_vcclrit_reason = uint.MaxValue;
-    [r.FixedAddressValueType]
+    [CompilerServices.FixedAddressValueType]
     internal static __enative_startup_state __native_startup_state;
-    [r.FixedAddressValueType]
+    [CompilerServices.FixedAddressValueType]
     internal static int moduleRefCount;
-    [r.FixedAddressValueType]
+    [CompilerServices.FixedAddressValueType]
     internal static uint exitListSize;
-    [r.FixedAddressValueType]
+    [CompilerServices.FixedAddressValueType]
     internal static unsafe void* onexitBegin;
-    [r.FixedAddressValueType]
+    [CompilerServices.FixedAddressValueType]
     internal static unsafe void* onexitEnd;
-    [r.FixedAddressValueType]
+    [CompilerServices.FixedAddressValueType]
     internal static bool nativeCrtStarted;
-    [r.FixedAddressValueType]
+    [CompilerServices.FixedAddressValueType]
     internal static bool defaultDomainActive;
-    [r.FixedAddressValueType]
+    [CompilerServices.FixedAddressValueType]
     internal static bool appDomainActive;
-    [r.FixedAddressValueType]
+    [CompilerServices.FixedAddressValueType]
     internal static bool ioFlag;
     internal static unsafe CConnectionTable* connectionTable;
     // Kept alive for as long as the server's connection table calls them.
     internal static readonly unsafe ost_compare_func socketKeyCompare = CompareSocketKeys;
     internal static readonly unsafe ost_hash_func socketKeyHash = HashSocketKey;
 
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged | r.MethodImplOptions.PreserveSig)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged | CompilerServices.MethodImplOptions.PreserveSig)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void* _getFiberPtrId();
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern void _amsg_exit(int p0);
 
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged | r.MethodImplOptions.PreserveSig)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged | CompilerServices.MethodImplOptions.PreserveSig)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern void __security_init_cookie();
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern void Sleep(uint p0);
 
-    public static void ThrowModuleLoadException(string p0, o.Exception p1)
+    public static void ThrowModuleLoadException(string p0, System.Exception p1)
     {
         throw new Runtime2.ModuleLoadException(p0, p1);
     }
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern void ThrowModuleLoadException(string p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern void NotifyModuleLoadFailure();
 
-    public static void ThrowNestedModuleLoadException(o.Exception p0, o.Exception p1)
+    public static void ThrowNestedModuleLoadException(System.Exception p0, System.Exception p1)
     {
         // The release after a failed load failed as well: both failures travel as the inner exception.
-        throw new Runtime2.ModuleLoadException("The C++ module failed to load, and failed again while releasing after that failure.\n", new o.AggregateException(o.Array.FindAll(new[] { p0, p1 }, e => e != null)));
+        throw new Runtime2.ModuleLoadException("The C++ module failed to load, and failed again while releasing after that failure.\n", new System.AggregateException(System.Array.FindAll(new[] { p0, p1 }, e => e != null)));
     }
 
-    public static void RegisterModuleUninitializer(o.EventHandler p0)
+    public static void RegisterModuleUninitializer(System.EventHandler p0)
     {
         // Native code can't call managed code at process exit, so the handler is hooked to the
         // domain's own unload and exit events.
-        o.AppDomain.CurrentDomain.DomainUnload += p0;
-        o.AppDomain.CurrentDomain.ProcessExit += p0;
+        System.AppDomain.CurrentDomain.DomainUnload += p0;
+        System.AppDomain.CurrentDomain.ProcessExit += p0;
     }
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern void _cexit();
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void* _encode_pointer(void* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void* _decode_pointer(void* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void* _encoded_null();
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern void terminate();
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void* AllocateMemory(uint p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void FreeMemory(void* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void ErrorClear(onmError* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe onmErrorType ErrorGetType(onmError* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int ErrorGetCode(onmError* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void ErrorSet(onmError* p0, onmErrorType p1, int p2);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe onmError* ErrorConstruct(onmError* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe uint SocketGetHandle(onmAmsSocket* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void BufferClear(onmAmsBuffer* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe onmAmsBuffer* BufferConstruct(onmAmsBuffer* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void BufferDestruct(onmAmsBuffer* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void IdClear(onmAmsId* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe onmAmsId* IdConstruct(onmAmsId* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void OpenRequestClear(onmAmsOpenRequest* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe onmAmsRemoveRequest* RemoveRequestConstruct(onmAmsRemoveRequest* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe onmAmsRenameRequest* RenameRequestConstruct(onmAmsRenameRequest* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe onmAmsExistsRequest* ExistsRequestConstruct(onmAmsExistsRequest* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe onmAmsListDirRequest* ListDirRequestConstruct(onmAmsListDirRequest* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void ReplIdClear(onmAmsReplId* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe onmAmsReplId* ReplIdConstruct(onmAmsReplId* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe onmAmsOpenRequest* OpenRequestConstruct(onmAmsOpenRequest* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe onmAmsResync* ResyncConstruct(onmAmsResync* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void ResyncDestruct(onmAmsResync* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe onmAmsStartResyncRequest* StartResyncRequestConstruct(onmAmsStartResyncRequest* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe sbyte* PackageBufferData(CPackageBuffer* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int PackageBufferLength(CPackageBuffer* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe CPackageBuffer* PackageBufferConstruct(CPackageBuffer* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe onmAmsMsgHeader* PackageBufferInHeader(CPackageBufferIn* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe sbyte* PackageBufferInData(CPackageBufferIn* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void PackageBufferInSkip(CPackageBufferIn* p0, int p1);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe CPackageBufferIn* PackageBufferInConstruct(CPackageBufferIn* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe StdLib.NativeString* StringConstruct(StdLib.NativeString* p0, StdLib.NativeString* p1);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void StringDestruct(StdLib.NativeString* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe sbyte* StringCStr(StdLib.NativeString* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe StdLib.NativeBuffer* NativeBufferConstruct(StdLib.NativeBuffer* p0, StdLib.NativeBuffer* p1);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe StdLib.NativeString* StringConstruct(StdLib.NativeString* p0, sbyte* p1);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void onmFreeMsg(onmAmsMsgType p0, void* p1);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void* @new(uint p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe ovpUpdateSyncRetval ovpUpdateSync(ovpViewArg* p0, uint p1);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int DestroyWindow(HWND__* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern void onmProcessInit();
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int RegCloseKey(HKEY__* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern ovpGetViewRetval ovpGetView(uint p0, uint p1, uint p2);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void onmGetLastError(onmError* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern int __CxxQueryExceptionSize();
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int onmCopy(sbyte* p0, sbyte* p1, sbyte* p2, sbyte* p3);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int __CxxDetectRethrow(void* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int onmGetHostName(sbyte* p0, int p1);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int CloseHandle(void* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int onmLocalRename(sbyte* p0, sbyte* p1);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void ocmSessionCurrentSet(ocmSession* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int onmAmsIsCurrentlyRunning(sbyte* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
-    [return: t.MarshalAs(t.UnmanagedType.U1)]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
+    [return: InteropServices.MarshalAs(InteropServices.UnmanagedType.U1)]
     public static extern bool ocmProcessTerminating();
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern void oehProcessInit();
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void Package_Msg(CPackageBuffer* p0, onmAmsMsgType p1, void* p2);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern uint GetCurrentThreadId();
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void DeleteCriticalSection(_RTL_CRITICAL_SECTION* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int ResyncOpen(onmAmsResync* p0, sbyte* p1, sbyte* p2, uint p3, uint p4, uint p5, ovpViewId* p6, ovpViewArg* p7, int p8, ovpCheckResyncRetval* p9);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int ResyncWrite(onmAmsResync* p0, onmFileOffset p1, sbyte* p2, uint p3, uint p4, ovpViewId* p5);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int ResyncGetSize(onmAmsResync* p0, onmFileOffset* p1);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int ResyncClose(onmAmsResync* p0, int p1, uint p2, uint p3, uint p4);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void ExistsRequestDestruct(onmAmsExistsRequest* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int GetMessageW(tagMSG* p0, HWND__* p1, uint p2, uint p3);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern void PostQuitMessage(int p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int ovpCopyArg(ovpViewArg* p0, ovpViewArg* p1);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void onmGetAmsPort(ushort* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void ovpInitArg(ovpViewArg* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void IdDestruct(onmAmsId* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void _CxxThrowException(void* p0, _s__ThrowInfo* p1);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern uint NetToHostLong(uint p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int PostMessageW(HWND__* p0, uint p1, uint p2, int p3);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int onmAmsKill(sbyte* p0, int p1, onmAmsStopResult* p2);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int RegOpenKeyExW(HKEY__* p0, char* p1, uint p2, uint p3, HKEY__** p4);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern int onmGetLastErrorCode();
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
-    [return: t.MarshalAs(t.UnmanagedType.U1)]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
+    [return: InteropServices.MarshalAs(InteropServices.UnmanagedType.U1)]
     public static extern unsafe bool onmSameHost(sbyte* p0, sbyte* p1);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe ovpCheckViewIdRetval ovpCheckViewId(ovpViewId* p0, uint p1);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int ost_insert(ost_table* p0, sbyte* p1, sbyte* p2);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int SetCurrentDirectoryW(char* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int onmSendMsg(onmAmsSocket* p0, onmAmsMsgType p1, void* p2);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void ost_free_table(ost_table* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void OpenRequestDestruct(onmAmsOpenRequest* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe ovpCommitInviteRetval ovpCommitInvite(ovpViewArg* p0, uint p1, uint p2);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe HICON__* LoadCursorW(HINSTANCE__* p0, char* p1);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int select(int p0, fd_set* p1, fd_set* p2, fd_set* p3, timeval* p4);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void* CreateSemaphoreW(_SECURITY_ATTRIBUTES* p0, int p1, int p2, char* p3);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern void ocmProcessInit();
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern int WSAGetLastError();
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void EnterCriticalSection(_RTL_CRITICAL_SECTION* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe ovpAbortInviteRetval ovpAbortInvite(ovpViewId* p0, uint p1);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void ReplIdDestruct(onmAmsReplId* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void RenameRequestDestruct(onmAmsRenameRequest* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void __CxxUnregisterExceptionObject(void* p0, int p1);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int ovpCopyId(ovpViewId* p0, ovpViewId* p1);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void delete(void* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern int _purecall();
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern ushort ntohs(ushort p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern uint GetLastError();
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void onmSetAmsId(onmAmsId* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe onmFileDesc* onmOpen(sbyte* p0, sbyte* p1, int p2, uint p3);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int ReleaseSemaphore(void* p0, int p1, int* p2);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
-    [return: t.MarshalAs(t.UnmanagedType.U1)]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
+    [return: InteropServices.MarshalAs(InteropServices.UnmanagedType.U1)]
     public static extern unsafe bool onmDecrypt_credential(onmAmsMsgHeader* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int __CxxExceptionFilter(void* p0, void* p1, int p2, void* p3);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
-    [return: t.MarshalAs(t.UnmanagedType.U1)]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
+    [return: InteropServices.MarshalAs(InteropServices.UnmanagedType.U1)]
     public static extern unsafe bool onmIsThisServer(sbyte* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void FreeString(void* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern void ocmProcessTermAll();
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe ovpNewInviteRetval ovpNewInvite(ovpViewId* p0, uint p1);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe sbyte* ossPathName(sbyte* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void ResyncOpenRequestDestruct(onmAmsResyncOpenRequest* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern int ovpFileSynced(uint p0, uint p1, uint p2);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern void _invalid_parameter_noinfo();
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void ovpDtorId(ovpViewId* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern void opiProcessInit();
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void RemoveRequestDestruct(onmAmsRemoveRequest* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe ovpCreateFileRetval ovpCreateFile(ovpViewArg* p0, uint p1, int p2);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void LeaveCriticalSection(_RTL_CRITICAL_SECTION* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int ovpGetViewInternal(uint p0, uint p1, uint p2, ovpViewArg* p3);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int ReceiveData(uint p0, sbyte* p1, int p2, int p3);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int GetWindowLongW(HWND__* p0, int p1);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void ocmSessionDestroy(ocmSession* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void StartResyncRequestDestruct(onmAmsStartResyncRequest* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int RegQueryValueExW(HKEY__* p0, char* p1, uint* p2, uint* p3, byte* p4, uint* p5);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int ost_delete(ost_table* p0, sbyte** p1, sbyte** p2);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe ovpCheckResyncRetval ovpCheckResync(uint p0, uint p1, uint p2, ovpViewId* p3, ovpViewArg* p4);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void ovpDtorArg(ovpViewArg* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void* oosMalloc(uint p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int ost_lookup(ost_table* p0, sbyte* p1, sbyte** p2);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int SetWindowLongW(HWND__* p0, int p1, int p2);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void InitializeCriticalSection(_RTL_CRITICAL_SECTION* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void* oosRealloc(void* p0, uint p1);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int ost_find(ost_table* p0, sbyte* p1, sbyte*** p2);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int atoi(sbyte* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int onmSendHeartBeat(onmAmsSocket* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
-    public static extern unsafe int onmReceiveMessageHeader(onmAmsSocket* p0, [t.MarshalAs(t.UnmanagedType.U1)] bool p1, onmAmsMsgHeader* p2, [t.MarshalAs(t.UnmanagedType.U1)] bool p3);
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int onmReceiveMessageHeader(onmAmsSocket* p0, [InteropServices.MarshalAs(InteropServices.UnmanagedType.U1)] bool p1, onmAmsMsgHeader* p2, [InteropServices.MarshalAs(InteropServices.UnmanagedType.U1)] bool p3);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void ovpInitId(ovpViewId* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int onmGetSize(onmFileDesc* p0, onmFileOffset* p1);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern void WSASetLastError(int p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
-    public static extern int oo_closesocket(uint p0, [t.MarshalAs(t.UnmanagedType.U1)] bool p1);
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
+    public static extern int oo_closesocket(uint p0, [InteropServices.MarshalAs(InteropServices.UnmanagedType.U1)] bool p1);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe onmFileBase* onmLocalFileOpen(sbyte* p0, int p1, uint p2, onmError* p3);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int __CxxRegisterExceptionObject(void* p0, void* p1);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe HINSTANCE__* GetModuleHandleW(char* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe _iobuf* __iob_func();
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int onmSeekRead(onmFileDesc* p0, onmFileOffset p1, sbyte* p2, uint p3);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe onmReadDirBase* onmLocalOpenDir(sbyte* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe uint WaitForSingleObject(void* p0, uint p1);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe HWND__* CreateWindowExW(uint p0, char* p1, char* p2, uint p3, int p4, int p5, int p6, int p7, HWND__* p8, HMENU__* p9, HINSTANCE__* p10, void* p11);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int onmReceiveMessageBody(onmAmsSocket* p0, onmAmsMsgHeader* p1, void* p2);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void ErrorSet(onmError* p0, onmErrorType p1, int p2, sbyte* p3);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe onmAmsSocket* SocketConstruct(onmAmsSocket* p0, uint p1);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe sbyte* SocketGetPeerInfo(onmAmsSocket* p0, Native.HostNameBuffer* p1);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern void ocmThreadInit();
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe ocmSession* ocmSessionCurrentGetFunction();
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int Unpackage_Msg(CPackageBufferIn* p0, void* p1);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe ushort RegisterClassW(tagWNDCLASSW* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void onmFileOffset_add32(onmFileOffset* p0, uint p1);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int WSAAsyncSelect(uint p0, HWND__* p1, uint p2, int p3);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe sbyte* oo_strdup(sbyte* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe sbyte* onmGetLastErrorString();
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern void onmProcessInitParam(uint p0);
 
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged | r.MethodImplOptions.PreserveSig)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged | CompilerServices.MethodImplOptions.PreserveSig)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void* AllocateUnmanaged(uint p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void ListDirRequestDestruct(onmAmsListDirRequest* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void oosFree(void* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int onmLocalRemove(sbyte* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int onmGetRpcTimeout(onmSessionData* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
-    public static extern unsafe int onmClose(onmFileDesc* p0, [t.MarshalAs(t.UnmanagedType.U1)] bool p1);
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int onmClose(onmFileDesc* p0, [InteropServices.MarshalAs(InteropServices.UnmanagedType.U1)] bool p1);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void onmSetRpcTimeout(int p0, onmSessionData* p1);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe StdLib.exception* ExceptionConstruct(StdLib.exception* p0, StdLib.exception* p1);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe StdLib.exception* ExceptionConstruct(StdLib.exception* p0, sbyte** p1);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe StdLib.exception* ExceptionConstruct(StdLib.exception* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void ExceptionDestruct(StdLib.exception* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe sbyte* ExceptionWhat(StdLib.exception* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe ovpDeleteFileRetval ovpDeleteFile(ovpViewId* p0, uint p1);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern void onmSetThisServer(int p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int DefWindowProcW(HWND__* p0, uint p1, uint p2, int p3);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe onmFileExistence onmLocalExists(sbyte* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int DispatchMessageW(tagMSG* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe sbyte* oocvGetArchStr(ocvMachType p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe uint GetWindowsDirectoryA(sbyte* p0, uint p1);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern void abort();
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int ioctlsocket(uint p0, int p1, uint* p2);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe sbyte* getenv(sbyte* p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern uint htonl(uint p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int setsockopt(uint p0, int p1, int p2, sbyte* p3, int p4);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int BindSocket(uint p0, sockaddr* p1, int p2);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern uint socket(int p0, int p1, int p2);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern int listen(uint p0, int p1);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe uint accept(uint p0, sockaddr* p1, int* p2);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int vfprintf(_iobuf* p0, sbyte* p1, sbyte* p2);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int getpeername(uint p0, sockaddr* p1, int* p2);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.StdCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.StdCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe sbyte* inet_ntoa(in_addr p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern void onmSignalDoSError(uint p0, ooDoSType p1, uint p2, int p3, int p4);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern uint oosMillisecondTime();
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe ocmSession* ocmSessionCreate(ocmComponentIndex p0);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void syslog(int p0, sbyte* p1);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.Cdecl)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe ost_table* ost_new_table(uint p0, ost_compare_func p1, ost_hash_func p2);
 
-    [t.DllImport("amsnative", SetLastError = true, CallingConvention = t.CallingConvention.ThisCall)]
-    [r.MethodImpl(r.MethodImplOptions.Unmanaged)]
-    [u.SuppressUnmanagedCodeSecurity]
+    [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
+    [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
+    [Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe StdLib.NativeBuffer* amp(StdLib.NativeBuffer* p0, StdLib.NativeBuffer* p1);
 
-    [return: t.MarshalAs(t.UnmanagedType.U1)]
+    [return: InteropServices.MarshalAs(InteropServices.UnmanagedType.U1)]
     internal static bool IsDllMainUnset()
     {
         return __native_dllmain_reason != uint.MaxValue;
     }
 
-    [return: t.MarshalAs(t.UnmanagedType.U1)]
+    [return: InteropServices.MarshalAs(InteropServices.UnmanagedType.U1)]
     internal static bool IsDllMainAttach()
     {
         return __native_dllmain_reason == 1u;
     }
 
-    [return: t.MarshalAs(t.UnmanagedType.U1)]
+    [return: InteropServices.MarshalAs(InteropServices.UnmanagedType.U1)]
     internal static bool IsDllMainDetach()
     {
         return __native_dllmain_reason == 0u;
     }
 
-    [return: t.MarshalAs(t.UnmanagedType.U1)]
+    [return: InteropServices.MarshalAs(InteropServices.UnmanagedType.U1)]
     internal static bool IsVcclritUnset()
     {
         return __native_vcclrit_reason != uint.MaxValue;
     }
 
-    [return: t.MarshalAs(t.UnmanagedType.U1)]
+    [return: InteropServices.MarshalAs(InteropServices.UnmanagedType.U1)]
     internal static bool IsNativeStartupUnset()
     {
         // True when the startup reason is unset, when the vcclrit reason has been set, or when the
@@ -1148,11 +1147,11 @@ internal partial class Module1
 
     internal static unsafe int KeepAliveCookie(void* cookie)
     {
-        o.GC.KeepAlive(int.MaxValue);
+        System.GC.KeepAlive(int.MaxValue);
         return 0;
     }
 
-    [return: t.MarshalAs(t.UnmanagedType.U1)]
+    [return: InteropServices.MarshalAs(InteropServices.UnmanagedType.U1)]
     internal static bool ShouldRunExitCallbacks()
     {
         // The exit callbacks run for the default domain once it is inactive. For another domain
@@ -1162,7 +1161,7 @@ internal partial class Module1
             || IsNonDefaultDomain() && !appDomainActive && __native_startup_state == __enative_startup_state.uninitialized;
     }
 
-    [return: t.MarshalAs(t.UnmanagedType.U1)]
+    [return: InteropServices.MarshalAs(InteropServices.UnmanagedType.U1)]
     internal static bool GetIoFlag()
     {
         return ioFlag;
@@ -1209,11 +1208,11 @@ internal partial class Module1
         InitializeDefaultDomain();
     }
 
-    [p.DebuggerStepThrough()]
+    [Diagnostics.DebuggerStepThrough()]
     internal static unsafe void FailUnloadRegistration(Runtime2.LanguageSupport* p)
     {
         SetHandleMessage((HandleCell*)p, "The C++ module failed to load during registration for the unload events.\n");
-        RegisterModuleUninitializer(new o.EventHandler(OnAppExit));
+        RegisterModuleUninitializer(new System.EventHandler(OnAppExit));
     }
 
     internal static void RunAppExit()
@@ -1255,8 +1254,8 @@ internal partial class Module1
     }
 
     [System.Runtime.ConstrainedExecution.ReliabilityContract(System.Runtime.ConstrainedExecution.Consistency.WillNotCorruptState, System.Runtime.ConstrainedExecution.Cer.Success)]
-    [p.DebuggerStepThrough()]
-    internal static unsafe void ReleaseAfterException(Runtime2.LanguageSupport* p, o.Exception innerException)
+    [Diagnostics.DebuggerStepThrough()]
+    internal static unsafe void ReleaseAfterException(Runtime2.LanguageSupport* p, System.Exception innerException)
     {
         try
         {
@@ -1278,7 +1277,7 @@ internal partial class Module1
     }
 
     [System.Runtime.ConstrainedExecution.ReliabilityContract(System.Runtime.ConstrainedExecution.Consistency.WillNotCorruptState, System.Runtime.ConstrainedExecution.Cer.Success)]
-    [p.DebuggerStepThrough()]
+    [Diagnostics.DebuggerStepThrough()]
     internal static unsafe void InitializeCppModule(Runtime2.LanguageSupport* p)
     {
         bool referenced = false;
@@ -1314,7 +1313,7 @@ internal partial class Module1
         {
             if (referenced)
                 ReleaseAfterException(p, null);
-            ThrowModuleLoadException(GetHandleMessage((HandleCell*)p), (o.Exception)null);
+            ThrowModuleLoadException(GetHandleMessage((HandleCell*)p), (System.Exception)null);
         }
     }
 
@@ -1329,7 +1328,7 @@ internal partial class Module1
         FreeHandleCell((HandleCell*)p);
     }
 
-    [p.DebuggerStepThrough()]
+    [Diagnostics.DebuggerStepThrough()]
     internal static unsafe HandleCell* AllocHandleCell(HandleCell* p)
     {
         var handle = System.Runtime.InteropServices.GCHandle.Alloc(null);
@@ -1337,7 +1336,7 @@ internal partial class Module1
         return p;
     }
 
-    [p.DebuggerStepThrough()]
+    [Diagnostics.DebuggerStepThrough()]
     internal static unsafe void FreeHandleCell(HandleCell* p)
     {
         var handle = System.Runtime.InteropServices.GCHandle.FromIntPtr(new System.IntPtr(*((int*)p)));
@@ -1345,7 +1344,7 @@ internal partial class Module1
         *((int*)p) = 0;
     }
 
-    [p.DebuggerStepThrough()]
+    [Diagnostics.DebuggerStepThrough()]
     internal static unsafe HandleCell* SetHandleMessage(HandleCell* p, string t)
     {
         var handle = System.Runtime.InteropServices.GCHandle.FromIntPtr(new System.IntPtr(*((int*)p)));
@@ -1364,8 +1363,8 @@ internal partial class Module1
         _atexit_m_appdomain(&AppDomainExitHandler);
     }
 
-    [p.DebuggerStepThrough()]
-    [return: t.MarshalAs(t.UnmanagedType.U1)]
+    [Diagnostics.DebuggerStepThrough()]
+    [return: InteropServices.MarshalAs(InteropServices.UnmanagedType.U1)]
     internal static bool EnsureAtexitInitialized()
     {
         if (!IsAtexitReady())
@@ -1373,7 +1372,7 @@ internal partial class Module1
         return IsAtexitReady();
     }
 
-    [p.DebuggerStepThrough()]
+    [Diagnostics.DebuggerStepThrough()]
     internal static unsafe int _initatexit_m()
     {
         // The table is allocated in unmanaged memory, 128 bytes, which is 32 slots of 4-byte
@@ -1392,7 +1391,7 @@ internal partial class Module1
         return result;
     }
 
-    [p.DebuggerStepThrough()]
+    [Diagnostics.DebuggerStepThrough()]
     internal static unsafe int _initatexit_app_domain()
     {
         bool expected = true;
@@ -1408,7 +1407,7 @@ internal partial class Module1
         return 1;
     }
 
-    [r.ModuleInitializer]
+    [CompilerServices.ModuleInitializer]
     internal static unsafe void ModuleConstructor()
     {
         // What the C++ module constructor did: start the module, with a handle cell that carries
@@ -1445,13 +1444,13 @@ internal partial class Module1
         FailUnloadRegistration(p);
     }
 
-    [return: t.MarshalAs(t.UnmanagedType.U1)]
+    [return: InteropServices.MarshalAs(InteropServices.UnmanagedType.U1)]
     internal static bool IsDefaultDomain()
     {
-        return o.AppDomain.CurrentDomain.IsDefaultAppDomain();
+        return System.AppDomain.CurrentDomain.IsDefaultAppDomain();
     }
 
-    [return: t.MarshalAs(t.UnmanagedType.U1)]
+    [return: InteropServices.MarshalAs(InteropServices.UnmanagedType.U1)]
     internal static bool IsNonDefaultDomain()
     {
         return !IsDefaultDomain();
@@ -1477,7 +1476,7 @@ internal partial class Module1
             RunExitCallbacks(null);
     }
 
-    [return: t.MarshalAs(t.UnmanagedType.U1)]
+    [return: InteropServices.MarshalAs(InteropServices.UnmanagedType.U1)]
     internal static bool IsAtexitReady()
     {
         return ioFlag;
@@ -1540,23 +1539,23 @@ internal partial class Module1
             end--;
             ((delegate*<void>)*end)();
         }
-        t.Marshal.FreeHGlobal((o.IntPtr)begin);
+        InteropServices.Marshal.FreeHGlobal((System.IntPtr)begin);
     }
 
     internal static unsafe void StoreHandleValue(Runtime2.GcHandleSlot* p, object value)
     {
         // The slot holds the 32-bit value of a GC handle to value.
-        *((int*)p) = (int)t.GCHandle.ToIntPtr(t.GCHandle.Alloc(value));
+        *((int*)p) = (int)InteropServices.GCHandle.ToIntPtr(InteropServices.GCHandle.Alloc(value));
     }
 
-    [p.DebuggerStepThrough()]
+    [Diagnostics.DebuggerStepThrough()]
     internal static unsafe void SetHandleValue(Runtime2.GcHandleSlot* p, object value)
     {
         *((int*)p) = 0;
         StoreHandleValue(p, value);
     }
 
-    [p.DebuggerStepThrough()]
+    [Diagnostics.DebuggerStepThrough()]
     internal static unsafe System.ValueType GetHandleValue(Runtime2.GcHandleSlot* p)
     {
         // A zero slot means no value has been stored and yields null.
@@ -1566,13 +1565,13 @@ internal partial class Module1
         return null;
     }
 
-    [p.DebuggerStepThrough()]
+    [Diagnostics.DebuggerStepThrough()]
     internal static System.ModuleHandle GetThisModuleHandle()
     {
         return typeof(Runtime2.ThisModule).Module.ModuleHandle;
     }
 
-    [p.DebuggerStepThrough()]
+    [Diagnostics.DebuggerStepThrough()]
     internal static unsafe delegate*<void*> ResolveMethodPointer(delegate*<void*> methodToken)
     {
         System.ModuleHandle module = GetThisModuleHandle();
@@ -2067,7 +2066,7 @@ internal partial class Module1
         return p;
     }
 
-    [r.SpecialName()]
+    [CompilerServices.SpecialName()]
     internal static unsafe onmViewId* ViewIdConstruct(onmViewId* p, onmViewId* val)
     {
         ovpInitId((ovpViewId*)p);
@@ -2094,7 +2093,7 @@ internal partial class Module1
         return p;
     }
 
-    [r.SpecialName()]
+    [CompilerServices.SpecialName()]
     internal static unsafe onmViewArg* ViewArgConstruct(onmViewArg* p, onmViewArg* val)
     {
         ovpInitArg((ovpViewArg*)p);
@@ -2512,7 +2511,7 @@ internal partial class Module1
         *(int*)((nint)list_dir_result + 8) = 0;
     }
 
-    [return: t.MarshalAs(t.UnmanagedType.U1)]
+    [return: InteropServices.MarshalAs(InteropServices.UnmanagedType.U1)]
     internal static unsafe bool IsHostRunning(AmsServer* p, sbyte* hostname)
     {
         return onmAmsIsCurrentlyRunning(hostname) != 0;
@@ -2917,7 +2916,7 @@ internal partial class Module1
         return t;
     }
 
-    [return: t.MarshalAs(t.UnmanagedType.U1)]
+    [return: InteropServices.MarshalAs(InteropServices.UnmanagedType.U1)]
     internal static unsafe bool IteratorNotEqual(StdLib.UIntSet.const_iterator* p, StdLib.UIntSet.const_iterator* _Right)
     {
         uint owner = (uint)(*(int*)p);
@@ -3048,7 +3047,7 @@ internal partial class Module1
         return p;
     }
 
-    [return: t.MarshalAs(t.UnmanagedType.U1)]
+    [return: InteropServices.MarshalAs(InteropServices.UnmanagedType.U1)]
     internal static unsafe bool KeyLess(StdLib.UIntLess* p, uint* _Left, uint* _Right)
     {
         return (uint)(*(int*)_Left) < (uint)(*(int*)_Right);
@@ -3124,7 +3123,7 @@ internal partial class Module1
         *(StdLib.TreeNodeBase._Node**)((nint)p + 8) = node;
     }
 
-    [return: t.MarshalAs(t.UnmanagedType.U1)]
+    [return: InteropServices.MarshalAs(InteropServices.UnmanagedType.U1)]
     internal static unsafe bool IteratorEqual(StdLib.UIntSet.const_iterator* p, StdLib.UIntSet.const_iterator* _Right)
     {
         uint owner = (uint)(*(int*)p);
@@ -3232,7 +3231,7 @@ internal partial class Module1
         return p;
     }
 
-    [r.SpecialName()]
+    [CompilerServices.SpecialName()]
     internal static unsafe StdLib.NativeLayout* NativeLayoutConstruct(StdLib.NativeLayout* p, StdLib.NativeLayout* t)
     {
         return p;
