@@ -19,7 +19,7 @@ namespace amsDLL
             }
         }
 
-        private void anm()
+        private void DestroySession()
         {
             // Skipped entirely once the process is terminating, leaving the handle set so the
             // native session is not destroyed during shutdown. A null handle makes repeat calls do
@@ -37,7 +37,7 @@ namespace amsDLL
 
         public void closeit()
         {
-            // Same rules as anm, so closeit and Dispose may both be called.
+            // Same rules as DestroySession, so closeit and Dispose may both be called.
             if (this.session != null && !Module1.ocmProcessTerminating())
             {
                 Module1.ocmSessionCurrentSet(null);
@@ -47,13 +47,13 @@ namespace amsDLL
             return;
         }
 
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool p)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             // Releases only on explicit Dispose; there is no finalizer path, so an undisposed
             // session is never destroyed here.
-            if (p)
+            if (disposing)
             {
-                this.anm();
+                this.DestroySession();
             }
             return;
         }
