@@ -2957,7 +2957,7 @@ internal partial class Module1
         return (StdLib.TreeNodeBase._Node**)((nint)_Pnode + 8);
     }
 
-    internal static unsafe StdLib.UIntSet* SetConstruct(StdLib.UIntSet* p, StdLib.UIntLess* _Parg, StdLib.NativeLayout* _Al)
+    internal static unsafe StdLib.UIntSet* SetConstruct(StdLib.UIntSet* p, StdLib.UIntLess* _Parg, StdLib.UIntAllocator* _Al)
     {
         // An empty set is a head node that points to itself as parent, left and right, with its
         // nil flag set and a size of 0. The tree walkers stop on that flag.
@@ -3042,7 +3042,7 @@ internal partial class Module1
         return _Val;
     }
 
-    internal static unsafe StdLib.NativeLayout* NativeLayoutConstruct(StdLib.NativeLayout* p)
+    internal static unsafe StdLib.UIntAllocator* UIntAllocatorConstruct(StdLib.UIntAllocator* p)
     {
         return p;
     }
@@ -3226,13 +3226,13 @@ internal partial class Module1
         return (StdLib.TreeNodeBase._Node**)((nint)(*(StdLib.TreeNodeBase._Node**)((nint)p + 4)) + 8);
     }
 
-    internal static unsafe StdLib.TreePtr* TreePtrConstruct(StdLib.TreePtr* p, StdLib.UIntLess* _Parg, StdLib.NativeLayout* _Al)
+    internal static unsafe StdLib.TreePtr* TreePtrConstruct(StdLib.TreePtr* p, StdLib.UIntLess* _Parg, StdLib.UIntAllocator* _Al)
     {
         return p;
     }
 
     [CompilerServices.SpecialName()]
-    internal static unsafe StdLib.NativeLayout* NativeLayoutConstruct(StdLib.NativeLayout* p, StdLib.NativeLayout* t)
+    internal static unsafe StdLib.UIntAllocator* UIntAllocatorConstruct(StdLib.UIntAllocator* p, StdLib.UIntAllocator* t)
     {
         return p;
     }
@@ -3293,12 +3293,12 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe StdLib.TreeVal* TreeValConstruct(StdLib.TreeVal* p, StdLib.UIntLess* _Parg, StdLib.NativeLayout* _Al)
+    internal static unsafe StdLib.TreeVal* TreeValConstruct(StdLib.TreeVal* p, StdLib.UIntLess* _Parg, StdLib.UIntAllocator* _Al)
     {
         return p;
     }
 
-    internal static unsafe uint NativeLayoutMaxSize(StdLib.NativeLayout* p)
+    internal static unsafe uint UIntAllocatorMaxSize(StdLib.UIntAllocator* p)
     {
         return 1073741823u;
     }
@@ -3327,7 +3327,7 @@ internal partial class Module1
         return p;
     }
 
-    internal static unsafe StdLib.TreeNodeBase* TreeNodeBaseConstruct(StdLib.TreeNodeBase* p, StdLib.UIntLess* _Parg, StdLib.NativeLayout* _Al)
+    internal static unsafe StdLib.TreeNodeBase* TreeNodeBaseConstruct(StdLib.TreeNodeBase* p, StdLib.UIntLess* _Parg, StdLib.UIntAllocator* _Al)
     {
         return p;
     }
@@ -3376,7 +3376,7 @@ internal partial class Module1
     {
     }
 
-    internal static unsafe StdLib.NodePtrAllocator* NodePtrAllocatorConstruct(StdLib.NodePtrAllocator* p, StdLib.NativeLayout* t)
+    internal static unsafe StdLib.NodePtrAllocator* NodePtrAllocatorConstruct(StdLib.NodePtrAllocator* p, StdLib.UIntAllocator* t)
     {
         return p;
     }
@@ -3385,7 +3385,7 @@ internal partial class Module1
     {
     }
 
-    internal static unsafe StdLib.NodeAllocator* NodeAllocatorConstruct(StdLib.NodeAllocator* p, StdLib.NativeLayout* t)
+    internal static unsafe StdLib.NodeAllocator* NodeAllocatorConstruct(StdLib.NodeAllocator* p, StdLib.UIntAllocator* t)
     {
         return p;
     }

@@ -69,10 +69,10 @@ namespace amsDLL
 namespace StdLib
 {
     [NativeCppClass, DebugInfoInPDB, MiscellaneousBits(64)]
-    internal struct NativeLayout
+    internal struct UIntAllocator
     {
         [SpecialName]
-        public static unsafe void Assign(NativeLayout* p, NativeLayout* t)
+        public static unsafe void Assign(UIntAllocator* p, UIntAllocator* t)
         {
             return;
         }

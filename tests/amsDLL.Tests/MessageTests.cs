@@ -133,7 +133,7 @@ public unsafe class ReplicationHelperTests
         var to = Memory.Block(16);
         StdLib.NativeBuffer.CopyFrom((StdLib.NativeBuffer*)to, (StdLib.NativeBuffer*)from);
         Assert.True(*(byte**)to != bytes && (*(byte**)to)[2] == 3 && *(long*)(to + 8) == 3);
-        StdLib.NativeLayout.Assign(null, null);
+        StdLib.UIntAllocator.Assign(null, null);
     }
 
     [Fact]
