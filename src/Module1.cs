@@ -1107,7 +1107,7 @@ internal partial class Module1
     [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.ThisCall)]
     [CompilerServices.MethodImpl(CompilerServices.MethodImplOptions.Unmanaged)]
     [Security.SuppressUnmanagedCodeSecurity]
-    public static extern unsafe StdLib.NativeBuffer* amp(StdLib.NativeBuffer* p0, StdLib.NativeBuffer* p1);
+    public static extern unsafe StdLib.NativeBuffer* NativeBufferAssign(StdLib.NativeBuffer* p0, StdLib.NativeBuffer* p1);
 
     [return: InteropServices.MarshalAs(InteropServices.UnmanagedType.U1)]
     internal static bool IsDllMainUnset()

@@ -146,7 +146,7 @@ const char *StringCStr(NativeString *string)
     return string->data != NULL ? string->data : "";
 }
 
-NativeBuffer *amp(NativeBuffer *target, const NativeBuffer *source)
+NativeBuffer *NativeBufferAssign(NativeBuffer *target, const NativeBuffer *source)
 {
     if (target != source) {
         char *copy = malloc(source->size ? source->size : 1);

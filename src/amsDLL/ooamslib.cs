@@ -84,7 +84,7 @@ namespace StdLib
         [SpecialName]
         public static unsafe void CopyFrom(NativeBuffer* p, NativeBuffer* t)
         {
-            Module1.amp(p, t);
+            Module1.NativeBufferAssign(p, t);
             return;
         }
     }
