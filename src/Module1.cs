@@ -8,21 +8,21 @@ internal partial class Module1
     [CompilerServices.FixedAddressValueType]
     internal static int exitGuard;
     [CompilerServices.FixedAddressValueType]
-    internal static Runtime2.Progress.State workerProgress;
+    internal static CrtImplementationDetails.Progress.State workerProgress;
     [CompilerServices.FixedAddressValueType]
     internal static bool startupPending;
     [CompilerServices.FixedAddressValueType]
-    internal static Runtime2.Progress.State loadProgress;
+    internal static CrtImplementationDetails.Progress.State loadProgress;
     [CompilerServices.FixedAddressValueType]
     internal static int appExitFlag;
     [CompilerServices.FixedAddressValueType]
-    internal static Runtime2.Progress.State threadProgress;
+    internal static CrtImplementationDetails.Progress.State threadProgress;
     [CompilerServices.FixedAddressValueType]
-    internal static Runtime2.Progress.State unloadProgress;
+    internal static CrtImplementationDetails.Progress.State unloadProgress;
     [CompilerServices.FixedAddressValueType]
     internal static uint __exit_list_size_app_domain;
     [CompilerServices.FixedAddressValueType]
-    internal static Runtime2.GcHandleSlot valueSlot;
+    internal static CrtImplementationDetails.GcHandleSlot valueSlot;
     [CompilerServices.FixedAddressValueType]
     internal static unsafe void* __onexitbegin_app_domain;
     [CompilerServices.FixedAddressValueType]
@@ -74,7 +74,7 @@ internal partial class Module1
 
     public static void ThrowModuleLoadException(string p0, System.Exception p1)
     {
-        throw new Runtime2.ModuleLoadException(p0, p1);
+        throw new CrtImplementationDetails.ModuleLoadException(p0, p1);
     }
 
     [InteropServices.DllImport("amsnative", SetLastError = true, CallingConvention = InteropServices.CallingConvention.Cdecl)]
@@ -90,7 +90,7 @@ internal partial class Module1
     public static void ThrowNestedModuleLoadException(System.Exception p0, System.Exception p1)
     {
         // The release after a failed load failed as well: both failures travel as the inner exception.
-        throw new Runtime2.ModuleLoadException("The C++ module failed to load, and failed again while releasing after that failure.\n", new System.AggregateException(System.Array.FindAll(new[] { p0, p1 }, e => e != null)));
+        throw new CrtImplementationDetails.ModuleLoadException("The C++ module failed to load, and failed again while releasing after that failure.\n", new System.AggregateException(System.Array.FindAll(new[] { p0, p1 }, e => e != null)));
     }
 
     public static void RegisterModuleUninitializer(System.EventHandler p0)
@@ -1184,32 +1184,32 @@ internal partial class Module1
 
     internal static void ResetThreadProgress()
     {
-        threadProgress = Runtime2.Progress.State.Uninitialized;
+        threadProgress = CrtImplementationDetails.Progress.State.Uninitialized;
     }
 
     internal static void ResetLoadProgress()
     {
-        loadProgress = Runtime2.Progress.State.Uninitialized;
+        loadProgress = CrtImplementationDetails.Progress.State.Uninitialized;
     }
 
     internal static void ResetUnloadProgress()
     {
-        unloadProgress = Runtime2.Progress.State.Uninitialized;
+        unloadProgress = CrtImplementationDetails.Progress.State.Uninitialized;
     }
 
     internal static void ResetWorkerProgress()
     {
-        workerProgress = Runtime2.Progress.State.Uninitialized;
+        workerProgress = CrtImplementationDetails.Progress.State.Uninitialized;
     }
 
-    internal static unsafe void FailAppDomainInit(Runtime2.LanguageSupport* p)
+    internal static unsafe void FailAppDomainInit(CrtImplementationDetails.LanguageSupport* p)
     {
         SetHandleMessage((HandleCell*)p, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
         InitializeDefaultDomain();
     }
 
     [Diagnostics.DebuggerStepThrough()]
-    internal static unsafe void FailUnloadRegistration(Runtime2.LanguageSupport* p)
+    internal static unsafe void FailUnloadRegistration(CrtImplementationDetails.LanguageSupport* p)
     {
         SetHandleMessage((HandleCell*)p, "The C++ module failed to load during registration for the unload events.\n");
         RegisterModuleUninitializer(new System.EventHandler(OnAppExit));
@@ -1255,7 +1255,7 @@ internal partial class Module1
 
     [System.Runtime.ConstrainedExecution.ReliabilityContract(System.Runtime.ConstrainedExecution.Consistency.WillNotCorruptState, System.Runtime.ConstrainedExecution.Cer.Success)]
     [Diagnostics.DebuggerStepThrough()]
-    internal static unsafe void ReleaseAfterException(Runtime2.LanguageSupport* p, System.Exception innerException)
+    internal static unsafe void ReleaseAfterException(CrtImplementationDetails.LanguageSupport* p, System.Exception innerException)
     {
         try
         {
@@ -1278,7 +1278,7 @@ internal partial class Module1
 
     [System.Runtime.ConstrainedExecution.ReliabilityContract(System.Runtime.ConstrainedExecution.Consistency.WillNotCorruptState, System.Runtime.ConstrainedExecution.Cer.Success)]
     [Diagnostics.DebuggerStepThrough()]
-    internal static unsafe void InitializeCppModule(Runtime2.LanguageSupport* p)
+    internal static unsafe void InitializeCppModule(CrtImplementationDetails.LanguageSupport* p)
     {
         bool referenced = false;
         System.Runtime.CompilerServices.RuntimeHelpers.PrepareConstrainedRegions();
@@ -1317,13 +1317,13 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe Runtime2.LanguageSupport* LoadLanguageSupport(Runtime2.LanguageSupport* p)
+    internal static unsafe CrtImplementationDetails.LanguageSupport* LoadLanguageSupport(CrtImplementationDetails.LanguageSupport* p)
     {
         AllocHandleCell((HandleCell*)p);
         return p;
     }
 
-    internal static unsafe void ReleaseLanguageSupport(Runtime2.LanguageSupport* p)
+    internal static unsafe void ReleaseLanguageSupport(CrtImplementationDetails.LanguageSupport* p)
     {
         FreeHandleCell((HandleCell*)p);
     }
@@ -1412,7 +1412,7 @@ internal partial class Module1
     {
         // What the C++ module constructor did: start the module, with a handle cell that carries
         // the message of the stage reached.
-        Runtime2.LanguageSupport languageSupport;
+        CrtImplementationDetails.LanguageSupport languageSupport;
         LoadLanguageSupport(&languageSupport);
         try
         {
@@ -1424,7 +1424,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void InitializeModule(Runtime2.LanguageSupport* p)
+    internal static unsafe void InitializeModule(CrtImplementationDetails.LanguageSupport* p)
     {
         FailAppDomainInit(p);
         SetHandleMessage((HandleCell*)p, "The C++ module failed to load during native initialization.\n");
@@ -1542,21 +1542,21 @@ internal partial class Module1
         InteropServices.Marshal.FreeHGlobal((System.IntPtr)begin);
     }
 
-    internal static unsafe void StoreHandleValue(Runtime2.GcHandleSlot* p, object value)
+    internal static unsafe void StoreHandleValue(CrtImplementationDetails.GcHandleSlot* p, object value)
     {
         // The slot holds the 32-bit value of a GC handle to value.
         *((int*)p) = (int)InteropServices.GCHandle.ToIntPtr(InteropServices.GCHandle.Alloc(value));
     }
 
     [Diagnostics.DebuggerStepThrough()]
-    internal static unsafe void SetHandleValue(Runtime2.GcHandleSlot* p, object value)
+    internal static unsafe void SetHandleValue(CrtImplementationDetails.GcHandleSlot* p, object value)
     {
         *((int*)p) = 0;
         StoreHandleValue(p, value);
     }
 
     [Diagnostics.DebuggerStepThrough()]
-    internal static unsafe System.ValueType GetHandleValue(Runtime2.GcHandleSlot* p)
+    internal static unsafe System.ValueType GetHandleValue(CrtImplementationDetails.GcHandleSlot* p)
     {
         // A zero slot means no value has been stored and yields null.
         uint handle = (uint)(*(int*)p);
@@ -1568,7 +1568,7 @@ internal partial class Module1
     [Diagnostics.DebuggerStepThrough()]
     internal static System.ModuleHandle GetThisModuleHandle()
     {
-        return typeof(Runtime2.ThisModule).Module.ModuleHandle;
+        return typeof(CrtImplementationDetails.ThisModule).Module.ModuleHandle;
     }
 
     [Diagnostics.DebuggerStepThrough()]

@@ -159,7 +159,7 @@ namespace Native
     internal struct HostNameBuffer { }
 }
 
-namespace Runtime2
+namespace CrtImplementationDetails
 {
     // One 32-bit GC handle value each.
     internal struct LanguageSupport { public int handle; }

@@ -83,7 +83,7 @@ public unsafe class ModuleStartTests
     [Fact]
     public void AHandleSlotGivesBackTheValueStoredInIt()
     {
-        Runtime2.GcHandleSlot slot = default;
+        CrtImplementationDetails.GcHandleSlot slot = default;
         Assert.Null(Module1.GetHandleValue(&slot));
         Module1.SetHandleValue(&slot, 42);
         Assert.Equal(42, Module1.GetHandleValue(&slot));
