@@ -1110,7 +1110,7 @@ internal partial class Module1
     public static extern unsafe StdLib.NativeBuffer* NativeBufferAssign(StdLib.NativeBuffer* p0, StdLib.NativeBuffer* p1);
 
     [return: InteropServices.MarshalAs(InteropServices.UnmanagedType.U1)]
-    internal static bool IsDllMainUnset()
+    internal static bool IsInDllMain()
     {
         return __native_dllmain_reason != uint.MaxValue;
     }
@@ -1128,13 +1128,13 @@ internal partial class Module1
     }
 
     [return: InteropServices.MarshalAs(InteropServices.UnmanagedType.U1)]
-    internal static bool IsVcclritUnset()
+    internal static bool IsInVcclrit()
     {
         return __native_vcclrit_reason != uint.MaxValue;
     }
 
     [return: InteropServices.MarshalAs(InteropServices.UnmanagedType.U1)]
-    internal static bool IsNativeStartupUnset()
+    internal static bool IsSafeForManagedCode()
     {
         // True when the startup reason is unset, when the vcclrit reason has been set, or when the
         // DllMain reason is neither attach (1) nor detach (0).
