@@ -1603,7 +1603,7 @@ internal partial class Module1
         return p;
     }
 
-    internal static unsafe void* @new(uint __unnamed000, void* _Where)
+    internal static unsafe void* @new(uint size, void* _Where)
     {
         return _Where;
     }
@@ -3237,7 +3237,7 @@ internal partial class Module1
         return p;
     }
 
-    internal static unsafe void NodeDeallocate(StdLib.NodeAllocator* p, StdLib.TreeNodeBase._Node* _Ptr, uint __unnamed001)
+    internal static unsafe void NodeDeallocate(StdLib.NodeAllocator* p, StdLib.TreeNodeBase._Node* _Ptr, uint count)
     {
         delete((void*)_Ptr);
     }
