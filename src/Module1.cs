@@ -1313,7 +1313,7 @@ internal partial class Module1
         {
             if (referenced)
                 ReleaseAfterException(p, null);
-            ThrowModuleLoadException(GetHandleMessage((HandleCell*)p), (System.Exception)null);
+            ThrowModuleLoadException(GetHandleMessage((HandleCell*)p), null);
         }
     }
 
@@ -1378,9 +1378,8 @@ internal partial class Module1
         // The table is allocated in unmanaged memory, 128 bytes, which is 32 slots of 4-byte
         // pointers, hence exitListSize is 32. The begin pointer is stored encoded. begin equal to
         // end means the table is empty.
-        bool expected = true;
         int result = 0;
-        if (EnsureAtexitInitialized() == expected)
+        if (EnsureAtexitInitialized())
         {
             System.IntPtr table = System.Runtime.InteropServices.Marshal.AllocHGlobal(128);
             onexitBegin = (delegate*<void>*)_encode_pointer(table.ToPointer());
@@ -1394,8 +1393,7 @@ internal partial class Module1
     [Diagnostics.DebuggerStepThrough()]
     internal static unsafe int _initatexit_app_domain()
     {
-        bool expected = true;
-        if (EnsureAtexitInitialized() == expected)
+        if (EnsureAtexitInitialized())
         {
             System.IntPtr table = System.Runtime.InteropServices.Marshal.AllocHGlobal(128);
             __onexitbegin_app_domain = (delegate*<void>*)_encode_pointer(table.ToPointer());
@@ -2082,7 +2080,7 @@ internal partial class Module1
     internal static unsafe onmViewId* ViewIdAssign(onmViewId* p, onmViewId* val)
     {
         // Self-assignment is skipped, so the id is never copied onto itself.
-        if ((nint)p != (nint)val)
+        if (p != val)
             ovpCopyId((ovpViewId*)p, (ovpViewId*)val);
         return p;
     }
@@ -2416,8 +2414,8 @@ internal partial class Module1
         ReleaseConnectionEntry(p);
         // Bit 0 of flags asks for the entry's memory to be freed as well as its contents.
         if ((flags & 1u) != 0u)
-            delete((void*)p);
-        return (void*)p;
+            delete(p);
+        return p;
     }
 
     internal static unsafe void HandleRemoveRequest(uint sock, onmAmsRemoveRequest* request, onmAmsRemoveResult* result)
@@ -2502,7 +2500,7 @@ internal partial class Module1
                 // next is read before the node is freed, because the node's memory is gone after
                 // FreeMemory.
                 next = *(onmAmsStringListEntry**)((nint)list_entry + 8);
-                FreeMemory((void*)list_entry);
+                FreeMemory(list_entry);
                 list_entry = next;
             } while (next != null);
         }
@@ -2818,7 +2816,7 @@ internal partial class Module1
             var view = (onmViewId*)((nint)p + 4);
             // State 1 marks the view as set. When t is null, the state changes but the stored view
             // is kept.
-            if ((nint)view != (nint)t)
+            if (view != t)
                 ovpCopyId((ovpViewId*)view, (ovpViewId*)t);
         }
     }
@@ -3050,7 +3048,7 @@ internal partial class Module1
     [return: InteropServices.MarshalAs(InteropServices.UnmanagedType.U1)]
     internal static unsafe bool KeyLess(StdLib.UIntLess* p, uint* _Left, uint* _Right)
     {
-        return (uint)(*(int*)_Left) < (uint)(*(int*)_Right);
+        return *_Left < *_Right;
     }
 
     internal static unsafe StdLib.UIntSet.iterator* IteratorConstruct(StdLib.UIntSet.iterator* p, StdLib.TreeNodeBase._Node* _Pnode, StdLib.UIntSet* _Plist)
@@ -3239,7 +3237,7 @@ internal partial class Module1
 
     internal static unsafe void NodeDeallocate(StdLib.NodeAllocator* p, StdLib.TreeNodeBase._Node* _Ptr, uint count)
     {
-        delete((void*)_Ptr);
+        delete(_Ptr);
     }
 
     internal static unsafe void NodePtrDestroy(StdLib.NodePtrAllocator* p, StdLib.TreeNodeBase._Node** _Ptr)
@@ -3287,7 +3285,7 @@ internal partial class Module1
                 SetErase(p, *(StdLib.TreeNodeBase._Node**)((nint)node + 8));
                 node = *(StdLib.TreeNodeBase._Node**)node;
                 // The left child is read before the current node is deleted.
-                delete((void*)_Rootnode);
+                delete(_Rootnode);
                 _Rootnode = node;
             } while (*(sbyte*)((nint)node + 17) == 0);
         }
@@ -3451,7 +3449,7 @@ internal partial class Module1
     {
         // The key is reinterpreted as unsigned before the modulus, so the result is always in
         // 0..modulus-1. modulus must not be zero.
-        return (uint)(*(int*)key) % modulus;
+        return *key % modulus;
     }
 
     internal static unsafe ConnectionEntry* LookupConnection(CConnectionTable* p, uint* p_socket)
@@ -3510,7 +3508,7 @@ internal partial class Module1
     {
         // The key is hashed as unsigned, so a socket value of -1 lands in a normal bucket rather
         // than failing.
-        return (uint)(*(int*)key) % modulus;
+        return *key % modulus;
     }
 
     internal static unsafe int CompareAddressKeys(uint* key1, uint* key2)
@@ -3523,6 +3521,6 @@ internal partial class Module1
     internal static unsafe uint HashAddressKey(uint* key, uint modulus)
     {
         // Unsigned remainder keeps every address bucket in 0..modulus-1.
-        return (uint)(*(int*)key) % modulus;
+        return *key % modulus;
     }
 }
