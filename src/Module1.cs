@@ -2106,12 +2106,12 @@ internal partial class Module1
 
     internal static unsafe uint PageLogGetCount(oo_page_log_c* p)
     {
-        return (uint)(*(int*)((nint)p + 24));
+        return *(uint*)((nint)p + 24);
     }
 
     internal static unsafe uint PageLogGetState(oo_page_log_c* p)
     {
-        return (uint)(*(int*)p);
+        return *(uint*)p;
     }
 
     internal static unsafe void PageLogClearState(oo_page_log_c* p)
@@ -3160,8 +3160,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe int WorkerQueueNextIndex(WorkerQueue* p, int num)
     {
-        num = num + 1;
-        return num % 100;
+        return (num + 1) % 100;
     }
 
     internal static unsafe CWorkerQueueData* WorkerQueuePop(WorkerQueue* p)
@@ -3349,8 +3348,7 @@ internal partial class Module1
 
     internal static unsafe void IteratorDistance(StdLib.UIntSet.iterator _First, StdLib.UIntSet.iterator _Last, uint* _Off)
     {
-        StdLib.bidirectional_iterator_tag tag = default;
-        DistanceBetween(_First, _Last, _Off, tag);
+        DistanceBetween(_First, _Last, _Off, default);
     }
 
     internal static unsafe void DistanceBetween(StdLib.UIntSet.iterator _First, StdLib.UIntSet.iterator _Last, uint* _Off, StdLib.bidirectional_iterator_tag tag)
