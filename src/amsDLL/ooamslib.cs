@@ -32,7 +32,6 @@ namespace amsDLL
                 Module1.ocmSessionDestroy(this.session);
                 this.session = null;
             }
-            return;
         }
 
         public void closeit()
@@ -44,7 +43,6 @@ namespace amsDLL
                 Module1.ocmSessionDestroy(this.session);
                 this.session = null;
             }
-            return;
         }
 
         protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
@@ -55,7 +53,6 @@ namespace amsDLL
             {
                 this.DestroySession();
             }
-            return;
         }
 
         public void Dispose()
@@ -74,7 +71,6 @@ namespace StdLib
         [SpecialName]
         public static unsafe void Assign(UIntAllocator* p, UIntAllocator* t)
         {
-            return;
         }
     }
 
@@ -85,7 +81,6 @@ namespace StdLib
         public static unsafe void CopyFrom(NativeBuffer* p, NativeBuffer* t)
         {
             Module1.NativeBufferAssign(p, t);
-            return;
         }
     }
 
