@@ -1557,7 +1557,7 @@ internal partial class Module1
     internal static unsafe System.ValueType GetHandleValue(CrtImplementationDetails.GcHandleSlot* p)
     {
         // A zero slot means no value has been stored and yields null.
-        uint handle = (uint)(*(int*)p);
+        uint handle = *(uint*)p;
         if (handle != 0u)
             return (System.ValueType)System.Runtime.InteropServices.GCHandle.FromIntPtr(new System.IntPtr(handle)).Target;
         return null;
@@ -2161,7 +2161,7 @@ internal partial class Module1
 
     internal static unsafe void SemaphoreDestruct(CSemaphore* p)
     {
-        uint handle = (uint)(*(int*)p);
+        uint handle = *(uint*)p;
         // Zero means no handle. The field is zeroed after closing so a second Destruct does not
         // close it again.
         if (handle != 0u)
@@ -2208,7 +2208,7 @@ internal partial class Module1
 
     internal static unsafe void ThreadDestruct(CThread* p)
     {
-        uint handle = (uint)(*(int*)p);
+        uint handle = *(uint*)p;
         if (handle != 0u)
         {
             CloseHandle((void*)handle);
@@ -2218,7 +2218,7 @@ internal partial class Module1
 
     internal static unsafe void ThreadCloseHandle(CThread* p)
     {
-        uint handle = (uint)(*(int*)p);
+        uint handle = *(uint*)p;
         if (handle != 0u)
         {
             CloseHandle((void*)handle);
@@ -2716,7 +2716,7 @@ internal partial class Module1
 
     internal static unsafe void WorkerQueueDataDestruct(CWorkerQueueData* p)
     {
-        uint handle = (uint)(*(int*)p);
+        uint handle = *(uint*)p;
         if (handle != 0u)
         {
             CloseHandle((void*)handle);
