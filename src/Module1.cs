@@ -1345,10 +1345,10 @@ internal partial class Module1
     }
 
     [Diagnostics.DebuggerStepThrough()]
-    internal static unsafe HandleCell* SetHandleMessage(HandleCell* p, string t)
+    internal static unsafe HandleCell* SetHandleMessage(HandleCell* p, string message)
     {
         var handle = System.Runtime.InteropServices.GCHandle.FromIntPtr(new System.IntPtr(*((int*)p)));
-        handle.Target = t;
+        handle.Target = message;
         return p;
     }
 
