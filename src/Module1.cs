@@ -2782,7 +2782,7 @@ internal partial class Module1
     {
         // Mixes the words at byte offsets 8 and 4 of the key. The multiply by 65536 is done in
         // 32-bit int and wraps silently, so only the low 16 bits of the offset-8 word affect the
-        // result. For example 3 and 5 give 196613, and with mod 97 that is bucket 89.
+        // result. For example 3 and 5 give 196613, and with mod 97 that is bucket 91.
         uint combined = (uint)(*(int*)((nint)key + 8) * 65536 + *(int*)((nint)key + 4));
         // The sum is taken as unsigned before the remainder, so a negative mix still gives a
         // bucket in 0..mod-1. mod must not be zero.
